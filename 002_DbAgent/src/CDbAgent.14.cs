@@ -5,7 +5,7 @@ using DbEngine;
 
 namespace DbAgent
 {
-    public class CDbAgent
+    public partial class CDbAgent
     {
         private CDbEngine m_dbEngine;
 

@@ -167,9 +167,9 @@ namespace LibConfigureFile
 				//获取源数据
 				string srclines = xml.OuterXml;
 				srclines = srclines.Replace( @"><", ">\r\n<");
-				// The target name drops the last three characters, so "app.xml.bak" restores to
-				// "app.xml."; paths shorter than three characters throw.
-				System.IO.File.WriteAllText( backupNamePath.Substring( 0, backupNamePath.Length -3), srclines);
+				// The target name drops the ".bak" ending, so "app.xml.bak" restores to "app.xml";
+				// paths shorter than four characters throw.
+				System.IO.File.WriteAllText( backupNamePath.Substring( 0, backupNamePath.Length -4), srclines);
 				this.accSucceeded = true;
 				return true;
 			}
