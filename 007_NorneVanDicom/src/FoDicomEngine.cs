@@ -91,20 +91,20 @@ namespace NorneVan.Dicom
             scu.CreateDcmFromPdf(
                 pdfFileName,
                 instanceNumber,
-                accessionNumber: ctx.AccessionNumber,
+                accessNum: ctx.AccessionNumber,
                 seriesDateTime: ctx.SeriesDateTime,
                 modality: ctx.Modality,
                 patientName: ctx.PatientName,
-                patientID: ctx.PatientId,
+                hn: ctx.PatientId,
                 patientBirthDate: ctx.PatientBirthDate,
-                patientAge: ctx.PatientAge,
-                referringPhysicianName: ctx.ReferringPhysicianName,
+                AgeVisit: ctx.PatientAge,
+                Physician: ctx.ReferringPhysicianName,
                 institutionName: ctx.InstitutionName,
                 stationName: ctx.StationName,
                 studyInstanceUID: ctx.StudyInstanceUid,
                 studyDate: ctx.StudyDate,
                 seriesInstanceUID: ctx.SeriesInstanceUid,
-                specificCharacterSet: charSet);
+                dcmCharSet: charSet);
 
             string generatedDcm = pdfFileName + ".dcm";
             string dcmFile = string.IsNullOrWhiteSpace(outputDcmFileName) ? generatedDcm : outputDcmFileName;
@@ -158,20 +158,20 @@ namespace NorneVan.Dicom
                 outputDcmFileName,
                 bmpPath,
                 instanceNumber,
-                accessionNumber: ctx.AccessionNumber,
+                accessNum: ctx.AccessionNumber,
                 seriesDateTime: ctx.SeriesDateTime,
                 modality: ctx.Modality,
                 patientName: ctx.PatientName,
-                patientID: ctx.PatientId,
-                patientBirthDate: ctx.PatientBirthDate,
-                patientAge: ctx.PatientAge,
-                referringPhysicianName: ctx.ReferringPhysicianName,
+                HN: ctx.PatientId,
+                patBirthDate: ctx.PatientBirthDate,
+                ageVisit: ctx.PatientAge,
+                physician: ctx.ReferringPhysicianName,
                 institutionName: ctx.InstitutionName,
                 stationName: ctx.StationName,
                 studyInstanceUID: ctx.StudyInstanceUid,
                 studyDate: ctx.StudyDate,
                 seriesInstanceUID: ctx.SeriesInstanceUid,
-                specificCharacterSet: charSet);
+                dcmCharSet: charSet);
 
             return outputDcmFileName;
         }
@@ -193,29 +193,28 @@ namespace NorneVan.Dicom
             // Same output pattern as the PDF path: mp4FileName + ".dcm", copied when another
             // output name is given.
             var scu = new StoreVideoScu("NORNEVAN_SCU", "PACS_SCP", "127.0.0.1", 104);
-            // Frame size, samples per pixel and frame rate are fixed here, not read from the
+            // Frame size (1920 wide, 1080 high) and frame rate are fixed here, not read from the
             // video.
             scu.CreateDcmFromMp4(
                 mp4FileName,
                 instanceNumber,
-                accessionNumber: ctx.AccessionNumber,
+                accessNum: ctx.AccessionNumber,
                 seriesDateTime: ctx.SeriesDateTime,
                 modality: ctx.Modality,
                 patientName: ctx.PatientName,
-                patientID: ctx.PatientId,
+                hn: ctx.PatientId,
                 patientBirthDate: ctx.PatientBirthDate,
-                patientAge: ctx.PatientAge,
-                referringPhysicianName: ctx.ReferringPhysicianName,
+                ageVisit: ctx.PatientAge,
+                physician: ctx.ReferringPhysicianName,
                 institutionName: ctx.InstitutionName,
                 stationName: ctx.StationName,
                 studyInstanceUID: ctx.StudyInstanceUid,
                 studyDate: ctx.StudyDate,
                 seriesInstanceUID: ctx.SeriesInstanceUid,
-                specificCharacterSet: charSet,
-                rows: 1920,
-                columns: 1080,
-                samplesPerPixel: 1,
-                framesPerSecond: 30);
+                dcmCharSet: charSet,
+                width: 1920,
+                height: 1080,
+                fps: 30);
 
             string generatedDcm = mp4FileName + ".dcm";
             string dcmFile = string.IsNullOrWhiteSpace(outputDcmFileName) ? generatedDcm : outputDcmFileName;

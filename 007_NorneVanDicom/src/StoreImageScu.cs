@@ -49,7 +49,7 @@ namespace NorneVan.Dicom
                 { DicomTag.Modality, "OT" }
             };
 
-            Bitmap bmp = new DicomImage(jpegPath).RenderImage().AsClonedBitmap();
+            Bitmap bmp = new Bitmap(jpegPath);
             // Rows and Columns are 16-bit, so these casts assume neither side exceeds 65535
             // pixels.
             dataset.AddOrUpdate(DicomTag.Rows, (ushort)bmp.Height);

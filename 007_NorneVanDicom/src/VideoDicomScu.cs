@@ -173,7 +173,7 @@ namespace NorneVan.Dicom
             bool isMpeg4Video = expectedTransferSyntax == DicomTransferSyntax.MPEG4AVCH264HighProfileLevel41
                 || string.Equals(expectedTransferSyntax?.UID?.UID, "1.2.840.10008.1.2.4.102", StringComparison.OrdinalIgnoreCase);
 
-            var request = new DicomCStoreRequest(dataset);
+            var request = new DicomCStoreRequest(new DicomFile(dataset));
             // Runs during SendAsync, so responseReceived and result are already set by the time
             // the await returns.
             request.OnResponseReceived += (req, res) =>
