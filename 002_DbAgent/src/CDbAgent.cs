@@ -344,7 +344,7 @@ select PhysicianLogDetail_id,PhysicianLog_id, LogInDate,LogOutDate,ISNULL(m.Desc
             try
             {
                 IDbCommand commandPatient = m_dbEngine.CreateCommandTxt(@"
-SELECT COUNT(*) FROM InitialPatient;
+SELECT COUNT(*) FROM Initial;
 ");
                 int countPatient = Convert.ToInt32(m_dbEngine.ExecuteScalar(commandPatient));
 
@@ -732,8 +732,8 @@ update Physician set bHideList = 1 where FirstName='Admin'
 Alter COLUMN [Initial] [char](30) NULL
 ");
             IDbCommand commandEditInitail = m_dbEngine.CreateCommandTxt(@"
-update Physician set Initial='¹¾.' where Initial='¹.¾.';
-update Physician set Initial='¾­.' where Initial='¾.­.'");
+update Physician set Initial=N'นพ.' where Initial=N'น.พ.';
+update Physician set Initial=N'พญ.' where Initial=N'พ.ญ.'");
             
             try
             {
