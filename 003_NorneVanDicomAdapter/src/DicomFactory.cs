@@ -107,7 +107,7 @@ namespace NorneVan.Dicom.Adapter
                 criteria.Culture = conn.Culture.Trim();
             }
 
-            var scu = new FoDicomWorklistScu(conn.Host, conn.Port, conn.CallingAe, conn.CalledAe, "ISO_IR 192");
+            var scu = new FoDicomWorklistScu(conn.Host, conn.Port, conn.CallingAe, conn.CalledAe, conn.CharacterSet);
             IList<WorklistItem> items = await scu.QueryAsync(criteria);
 
             // Clone copies only the columns, so the returned table starts empty but keeps the
@@ -120,7 +120,7 @@ namespace NorneVan.Dicom.Adapter
                 // throws, and null fields are stored as empty strings.
                 dr["Patient Name"] = w.PatientName ?? "";
                 dr["Requested Procedure Description"] = w.ProcedureDescription ?? "";
-                dr["Requesting Physicians Name"] = "";
+                dr["Requesting Physicians Name"] = w.PerformingPhysician ?? "";
                 dr["Referring Physicians Name"] = w.ReferringPhysician ?? "";
                 dr["Patient ID"] = w.PatientId ?? "";
                 dr["Accession Number"] = w.AccessionNumber ?? "";
@@ -187,9 +187,9 @@ namespace NorneVan.Dicom.Adapter
 
                     // ---- Scheduled Procedure Start Date Range ----
                     elm.Init(TagIds.ScheduledSpsStartDate);
-                    // The dates below are formatted with this culture's calendar, so a blank
-                    // Culture falls back to th-TH.
-                    var cultureDate = new CultureInfo(string.IsNullOrWhiteSpace(conn.Culture) ? "th-TH" : conn.Culture);
+                    // DICOM dates are Gregorian, so the dates below are formatted in the invariant
+                    // culture: conn.Culture's calendar (th-TH: Buddhist years) would match nothing.
+                    var cultureDate = CultureInfo.InvariantCulture;
                     // An exact date wins over any range; otherwise the DICOM range forms "A-B",
                     // "A-" and "-B" are used, and with no date the element is sent empty.
                     if (criteria.ExactDateEnabled && criteria.ExactDate.HasValue)
@@ -280,6 +280,7 @@ namespace NorneVan.Dicom.Adapter
                             // Retrieve the response character set
                             string respCharSet = GetElementText(result, TagIds.SpecificCharacterSet);
 
+                            DCXOBJ sps = GetSpsItem(result);
                             DataRow dr = dtResult.NewRow();
                             dr["Patient Name"] = GetThaiElementText(result, TagIds.PatientName, respCharSet);
                             dr["Requested Procedure Description"] = GetThaiElementText(result, TagIds.RequestedProcedureDescription, respCharSet);
@@ -287,10 +288,10 @@ namespace NorneVan.Dicom.Adapter
                             dr["Referring Physicians Name"] = GetThaiElementText(result, TagIds.ReferringPhysicianName, respCharSet);
                             dr["Patient ID"] = GetElementText(result, TagIds.PatientId);
                             dr["Accession Number"] = GetElementText(result, TagIds.AccessionNumber);
-                            dr["Scheduled Procedure Step Description"] = GetThaiElementText(result, TagIds.ScheduledStepDescription, respCharSet);
-                            dr["Modality"] = GetElementText(result, TagIds.Modality);
-                            dr["Scheduled Station AE Title"] = GetElementText(result, TagIds.ScheduledStationAeTitle);
-                            dr["ProcedureStartDate"] = GetElementText(result, TagIds.ScheduledSpsStartDate);
+                            dr["Scheduled Procedure Step Description"] = GetThaiElementText(sps, TagIds.ScheduledStepDescription, respCharSet);
+                            dr["Modality"] = GetElementText(sps, TagIds.Modality);
+                            dr["Scheduled Station AE Title"] = GetElementText(sps, TagIds.ScheduledStationAeTitle);
+                            dr["ProcedureStartDate"] = GetElementText(sps, TagIds.ScheduledSpsStartDate);
                             dr["Study Instance ID"] = GetElementText(result, TagIds.StudyInstanceUid);
                             dr["Patient BirthDate"] = GetElementText(result, TagIds.PatientBirthDate);
                             dr["Patient Sex"] = GetElementText(result, TagIds.PatientSex);
@@ -320,6 +321,23 @@ namespace NorneVan.Dicom.Adapter
                     ReleaseCom(req);
                 }
             });
+        }
+
+        /// <summary>
+        /// Station AE, modality, step description and start date come back inside the first
+        /// Scheduled Procedure Step item, as they were asked; without one the root is read.
+        /// </summary>
+        private static DCXOBJ GetSpsItem(DCXOBJ obj)
+        {
+            try
+            {
+                DCXOBJIterator seq = obj.getElementByTag(TagIds.ScheduledProcedureStepSequence).Value as DCXOBJIterator;
+                return seq != null && !seq.AtEnd() ? seq.Get() : obj;
+            }
+            catch
+            {
+                return obj;
+            }
         }
 
         private static string RoundTrip874(string text)
