@@ -117,7 +117,7 @@ namespace Dicom.Network
 
 		internal override void Run(DcmtkPeer peer)
 		{
-			var run = peer.Run("echoscu", "-v");
+			var run = peer.Run("echoscu", null, "-v");
 			if (run.ExitCode != 0) throw peer.Failure("echoscu", run.Output);
 			OnResponseReceived?.Invoke(this, new DicomCEchoResponse(DicomStatus.Success));
 		}
@@ -142,7 +142,7 @@ namespace Dicom.Network
 				string path = Path.Combine(dir, "store.dcm");
 				_file.Save(path);
 				bool mpeg4 = _file.FileMetaInfo.TransferSyntax == DicomTransferSyntax.MPEG4AVCH264HighProfileLevel41;
-				var run = mpeg4 ? peer.Run("storescu", "-d", "-xn", path) : peer.Run("storescu", "-d", path);
+				var run = mpeg4 ? peer.Run("storescu", path, "-d", "-xn") : peer.Run("storescu", path, "-d");
 				var codes = DcmtkPeer.Statuses(run.Output);
 				if (codes.Count > 0)
 					OnResponseReceived?.Invoke(this, new DicomCStoreResponse(DicomStatus.Lookup(codes.Last())));
@@ -186,7 +186,7 @@ namespace Dicom.Network
 				string query = Path.Combine(dir, "query.dcm");
 				File.WriteAllBytes(query, DicomWriter.Part10(meta, Dataset ?? new DicomDataset()));
 
-				var run = peer.Run("findscu", "-d", "-W", "-X", "-od", dir, query);
+				var run = peer.Run("findscu", query, "-d", "-W", "-X", "-od", dir);
 				var codes = DcmtkPeer.Statuses(run.Output);
 				if (codes.Count == 0) throw peer.Failure("findscu", run.Output);
 				var files = Directory.GetFiles(dir, "rsp*.dcm").OrderBy(f => f, StringComparer.Ordinal).ToArray();
@@ -246,14 +246,14 @@ namespace Dicom.Network
 			return dir;
 		}
 
-		internal (int ExitCode, string Output) Run(string tool, params string[] options)
+		/// <summary>tool [options] -aet -aec -to -ta -td host port [file]: connection, association and DIMSE timeouts all from the caller's timeout.</summary>
+		internal (int ExitCode, string Output) Run(string tool, string file, params string[] options)
 		{
 			string t = _timeoutSeconds.ToString(CultureInfo.InvariantCulture);
-			var args = new List<string> { "-aet", _callingAe ?? string.Empty, "-aec", _calledAe ?? string.Empty, "-to", t, "-ta", t, "-td", t };
-			args.AddRange(options.Take(options.Length - (tool == "echoscu" ? 0 : 1)));
+			var args = new List<string>(options) { "-aet", _callingAe ?? string.Empty, "-aec", _calledAe ?? string.Empty, "-to", t, "-ta", t, "-td", t };
 			args.Add(_host);
 			args.Add(_port.ToString(CultureInfo.InvariantCulture));
-			if (tool != "echoscu") args.Add(options.Last());
+			if (file != null) args.Add(file);
 
 			var psi = new ProcessStartInfo(tool, string.Join(" ", args.Select(Quote)))
 			{
@@ -280,7 +280,7 @@ namespace Dicom.Network
 		}
 
 		static string Quote(string arg) =>
-			arg.Length > 0 && arg.All(c => !char.IsWhiteSpace(c) && c != '"' && c != '\'' && c != '\\') ? arg : "\"" + arg.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+			arg.Length > 0 && arg.All(c => !char.IsWhiteSpace(c) && c != '"' && c != '\'') ? arg : "\"" + arg.Replace("\"", "\\\"") + "\"";
 
 		/// <summary>Every "DIMSE Status : 0xNNNN" that dcmtk's debug output shows, in order.</summary>
 		internal static List<ushort> Statuses(string output) =>

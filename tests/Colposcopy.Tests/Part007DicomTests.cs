@@ -166,7 +166,7 @@ namespace Colposcopy.Tests
 		}
 
 		[Fact]
-		public void X6_Store_lands_in_pacs_and_reports_missing_file_and_refused_port()
+		public void X6_Store_lands_in_pacs_and_reports_missing_file_refused_rejected_and_timeout()
 		{
 			string dcm = Pdf("ISO_IR 192");
 			Assert.True(_engine.SendToPacs(dcm, Node(_peers.PacsPort), out string message), message);
@@ -179,6 +179,26 @@ namespace Colposcopy.Tests
 			Assert.StartsWith("DICOM file not found", message);
 			Assert.False(_engine.SendToPacs(dcm, Node(_peers.ClosedPort), out message));
 			Assert.StartsWith("C-STORE failed: ", message);
+			Assert.Contains("refused", message);
+
+			// The worklist server takes no storage, so it rejects the association.
+			Assert.False(_engine.SendToPacs(dcm, Node(_peers.WorklistPort, DicomPeersFixture.WorklistAe), out message));
+			Assert.StartsWith("C-STORE failed: ", message);
+			Assert.Contains("Rejected", message);
+
+			// A listener that never answers: the association request times out after the code's 5 s.
+			var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			silent.Start();
+			try
+			{
+				Assert.False(_engine.SendToPacs(dcm, Node(((System.Net.IPEndPoint)silent.LocalEndpoint).Port), out message));
+				Assert.StartsWith("C-STORE failed: ", message);
+				Assert.Contains("timeout", message);
+			}
+			finally
+			{
+				silent.Stop();
+			}
 		}
 
 		[Fact]
