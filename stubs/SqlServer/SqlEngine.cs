@@ -33,8 +33,8 @@ namespace SqlServerStandIn
 		{
 			var engine = new SqlEngine(dataDir, null, null);
 			string file = Path.GetFullPath(dataFile);
-			if (File.Exists(file)) throw new InvalidOperationException("The file " + file + " already exists.");
-			if (engine.DatabaseExists(name)) throw new InvalidOperationException("Database '" + name + "' already exists.");
+			if (File.Exists(file)) throw new SqlErrorException(5170, 16, "Cannot create file '" + file + "' because it already exists.");
+			if (engine.DatabaseExists(name)) throw new SqlErrorException(1801, 16, "Database '" + name + "' already exists. Choose a different database name.");
 			engine.Register(name, file);
 			engine.m_open[name] = engine.OpenFile(file);
 			var session = new Session { Database = name, User = "sa" };
@@ -47,7 +47,7 @@ namespace SqlServerStandIn
 				if (sink.Failure != null)
 				{
 					engine.CloseAll();
-					throw new InvalidOperationException("Batch " + n + " of " + scriptPath + ": " + sink.Failure);
+					throw new SqlErrorException(sink.Number, 16, "Batch " + n + " of " + scriptPath + ": " + sink.Failure);
 				}
 			}
 			engine.CloseAll();
@@ -56,10 +56,11 @@ namespace SqlServerStandIn
 		sealed class ScriptSink : IResultSink
 		{
 			public string Failure;
+			public int Number;
 			public void Results(ResultSet rs) { }
 			public void RowsAffected(long count) { }
 			public void Message(string text) => Console.WriteLine(text);
-			public void Error(int number, int severity, string text) { Failure ??= "Msg " + number + ": " + text; }
+			public void Error(int number, int severity, string text) { if (Failure == null) { Failure = text; Number = number; } }
 		}
 
 		public void CloseAll()
