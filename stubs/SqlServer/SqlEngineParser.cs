@@ -279,7 +279,7 @@ namespace SqlServerStandIn
 				if (t.Is("SELECT"))
 				{
 					if (prev.Is("UNION") || prev.Is("ALL") || prev.Is("EXCEPT") || prev.Is("INTERSECT") || prev.Is("AS") || prev.Is("FOR")) return false;
-					if (first.Is("INSERT") && !seenSelect) { seenSelect = true; return false; }
+					if (first.Is("INSERT") && !seenSelect && !res.Any(x => x.Is("VALUES"))) { seenSelect = true; return false; }
 					return true;
 				}
 				if ((t.Is("DELETE") || t.Is("UPDATE")) && (prev.Is("ON") || prev.Is("FOR"))) return false;

@@ -366,7 +366,7 @@ namespace SqlServerStandIn
 
 		static readonly string CatalogViews =
 			"CREATE TEMP VIEW IF NOT EXISTS \"sys.objects\" AS " +
-			"SELECT name, __objid(name) AS object_id, NULL AS principal_id, 1 AS schema_id, 0 AS parent_object_id, " +
+			"SELECT name COLLATE NOCASE AS name, __objid(name) AS object_id, NULL AS principal_id, 1 AS schema_id, 0 AS parent_object_id, " +
 			"CASE type WHEN 'table' THEN 'U' ELSE 'V' END AS type, CASE type WHEN 'table' THEN 'USER_TABLE' ELSE 'VIEW' END AS type_desc, 0 AS is_ms_shipped " +
 			"FROM main.sqlite_master WHERE type IN ('table','view') AND " + UserObjects + " " +
 			"UNION ALL SELECT name, __objid(name), NULL, 1, 0, 'P', 'SQL_STORED_PROCEDURE', 0 FROM main.__ss_modules WHERE type = 'P' " +
@@ -380,7 +380,7 @@ namespace SqlServerStandIn
 			"CREATE TEMP VIEW IF NOT EXISTS \"sys.procedures\" AS SELECT * FROM \"sys.objects\" WHERE type = 'P';" +
 			"CREATE TEMP VIEW IF NOT EXISTS \"sys.key_constraints\" AS SELECT * FROM \"sys.objects\" WHERE type IN ('PK','UQ');" +
 			"CREATE TEMP VIEW IF NOT EXISTS \"sys.columns\" AS " +
-			"SELECT __objid(m.name) AS object_id, p.name AS name, p.cid + 1 AS column_id, __typeinfo(p.type,'type_id') AS system_type_id, " +
+			"SELECT __objid(m.name) AS object_id, p.name COLLATE NOCASE AS name, p.cid + 1 AS column_id, __typeinfo(p.type,'type_id') AS system_type_id, " +
 			"__typeinfo(p.type,'type_id') AS user_type_id, __typeinfo(p.type,'max_length') AS max_length, __typeinfo(p.type,'precision') AS precision, " +
 			"__typeinfo(p.type,'scale') AS scale, CASE WHEN p.\"notnull\" OR i.col IS NOT NULL THEN 0 ELSE 1 END AS is_nullable, " +
 			"CASE WHEN i.col IS NOT NULL THEN 1 ELSE 0 END AS is_identity " +
@@ -390,11 +390,11 @@ namespace SqlServerStandIn
 			"('int',56),('bigint',127),('smallint',52),('tinyint',48),('bit',104),('float',62),('real',59),('decimal',106),('numeric',108),('money',60)," +
 			"('datetime',61),('smalldatetime',58),('date',40),('char',175),('varchar',167),('nchar',239),('nvarchar',231),('text',35),('ntext',99)," +
 			"('varbinary',165),('binary',173),('image',34),('uniqueidentifier',36));" +
-			"CREATE TEMP VIEW IF NOT EXISTS \"INFORMATION_SCHEMA.TABLES\" AS SELECT NULL AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, name AS TABLE_NAME, " +
+			"CREATE TEMP VIEW IF NOT EXISTS \"INFORMATION_SCHEMA.TABLES\" AS SELECT NULL AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, name COLLATE NOCASE AS TABLE_NAME, " +
 			"CASE type WHEN 'table' THEN 'BASE TABLE' ELSE 'VIEW' END AS TABLE_TYPE FROM main.sqlite_master WHERE type IN ('table','view') AND " + UserObjects + ";" +
-			"CREATE TEMP VIEW IF NOT EXISTS \"INFORMATION_SCHEMA.COLUMNS\" AS SELECT NULL AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, m.name AS TABLE_NAME, " +
-			"p.name AS COLUMN_NAME, p.cid + 1 AS ORDINAL_POSITION, p.dflt_value AS COLUMN_DEFAULT, CASE WHEN p.\"notnull\" THEN 'NO' ELSE 'YES' END AS IS_NULLABLE, " +
-			"__typeinfo(p.type,'type') AS DATA_TYPE, __typeinfo(p.type,'char_length') AS CHARACTER_MAXIMUM_LENGTH, " +
+			"CREATE TEMP VIEW IF NOT EXISTS \"INFORMATION_SCHEMA.COLUMNS\" AS SELECT NULL AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, m.name COLLATE NOCASE AS TABLE_NAME, " +
+			"p.name COLLATE NOCASE AS COLUMN_NAME, p.cid + 1 AS ORDINAL_POSITION, p.dflt_value AS COLUMN_DEFAULT, CASE WHEN p.\"notnull\" THEN 'NO' ELSE 'YES' END AS IS_NULLABLE, " +
+			"__typeinfo(p.type,'type') COLLATE NOCASE AS DATA_TYPE, __typeinfo(p.type,'char_length') AS CHARACTER_MAXIMUM_LENGTH, " +
 			"__typeinfo(p.type,'precision') AS NUMERIC_PRECISION, __typeinfo(p.type,'scale') AS NUMERIC_SCALE " +
 			"FROM main.sqlite_master m JOIN pragma_table_info(m.name, 'main') p WHERE m.type IN ('table','view') AND " + UserOf("m.") + ";";
 	}
