@@ -230,6 +230,26 @@ namespace Colposcopy.Tests
 		}
 
 		[Fact]
+		public async Task Jpeg_send_saves_and_stores_secondary_capture()
+		{
+			string jpeg = Path.Combine(_dir, "photo.jpg"), saved = Path.Combine(_dir, "photo.dcm");
+			using (var bmp = new Bitmap(6, 4)) bmp.Save(jpeg, ImageFormat.Jpeg);
+			await new StoreImageScu("NORNEVAN_SCU", DicomPeersFixture.Host, _peers.PacsPort).SendJpegAsync(jpeg, "HN000123", "Test^Patient", saved);
+			string dump = Dump(saved);
+			Assert.Contains("(0028,0010) US 4", dump);
+			Assert.Contains("(0028,0011) US 6", dump);
+			Assert.NotNull(_peers.StoredFile(Uid(dump, "0008,0018")));
+		}
+
+		[Fact]
+		public void X10_Engine_factory_gives_fo_dicom_only()
+		{
+			Assert.IsType<FoDicomEngine>(DicomEngineFactory.CreateEngine());
+			Assert.Equal(DicomEngineType.FoDicom, DicomEngineFactory.CreateEngine(DicomEngineType.FoDicom).EngineType);
+			Assert.Throws<NotSupportedException>(() => DicomEngineFactory.CreateEngine(DicomEngineType.Rzdcx));
+		}
+
+		[Fact]
 		public async Task X7_Worklist_query_by_date_and_modality_decodes_thai()
 		{
 			var scu = new FoDicomWorklistScu(DicomPeersFixture.Host, _peers.WorklistPort, "NORNEVAN_SCU", DicomPeersFixture.WorklistAe);
