@@ -14,7 +14,7 @@ namespace Colposcopy.Tests
 	// 007 NorneVan.Dicom: JOBS.md X1-X9 through FoDicomEngine, FoDicomWorklistScu and the Store*Scu classes,
 	// against the dcmtk peers of DicomPeersFixture; files are read back with dcmtk (dcmdump, dcm2pdf).
 	[Collection("dicom")]
-	public class Part007DicomTests
+	public class Part007DicomTests : IDisposable
 	{
 		const string ThaiName = "สมหญิง^ใจดี";
 		readonly DicomPeersFixture _peers;
@@ -25,6 +25,11 @@ namespace Colposcopy.Tests
 		{
 			_peers = peers;
 			Directory.CreateDirectory(_dir);
+		}
+
+		public void Dispose()
+		{
+			try { Directory.Delete(_dir, true); } catch (IOException) { }
 		}
 
 		DicomNodeConfig Node(int port, string calledAe = DicomPeersFixture.PacsAe) =>
