@@ -409,6 +409,303 @@ namespace Colposcopy
             }
         }
 
+        /// <summary>
+        /// Runs once the licence has passed: checks the server and the Colposcopy database
+        /// (FormConfigureDB), opens the agent on it, then offers the login.
+        /// </summary>
+        private void AfterLicenseChecked()
+        {
+            FormConfigureDB formDB = new FormConfigureDB();
+            bool dbOk = formDB.CheckDB(ConfigureFile, this);
+            m_server = formDB.Server;
+            m_login = formDB.Login;
+            m_password = formDB.Password;
+            m_sqlServiceName = formDB.SqlServiceName;
+            b_autoSqlService = formDB.AutoSqlService;
+            formDB.Close();
+            formDB.Dispose();
+            if (!dbOk) {
+                showLogo(true);
+                setMenuItem(false);
+                return;
+            }
+            m_dbAgent = new CDbAgent(m_server, m_login, m_password, "Colposcopy");
+            installUnit_id = Convert.ToInt32(ConfigureFile.read("/colposcopy/config/unitid"));
+            showLogin();
+        }
+
+        /// <summary>
+        /// Shows FormLogin. On OK the login is logged (Add_PhysicianLog), the admin flag read from
+        /// the physician's row, the menus set and the lists loaded. Cancel ends the program.
+        /// </summary>
+        private void showLogin()
+        {
+            dsPhysicianUnHideList = m_dbAgent.Get_PhysicianUnHideList();
+            login = new FormLogin(dsPhysicianUnHideList, m_dbAgent.Get_PhysicianAssistantUnHideList(), bComboLogin);
+            accessAllow = (login.ShowDialog(this) == DialogResult.OK);
+            if (!accessAllow) {
+                login.Dispose();
+                appExit();
+                return;
+            }
+            physician_id = login.Physician_id;
+            assistPhysician_id = login.AssistPhysician_id;
+            tPhyName.Text = login.PhysicianName;
+            tAssist.Text = login.AssistName;
+            login.Dispose();
+            physicianLog_id = m_dbAgent.Add_PhysicianLog(physician_id, DateTime.Now);
+
+            dsPhysician = m_dbAgent.Get_Physician();
+            dvPhysician = new DataView(dsPhysician.Tables["Physician"], "Physician_id = " + physician_id, "", DataViewRowState.CurrentRows);
+            bAdmin = dvPhysician.Count > 0 && dvPhysician[0]["bAdmin"] != DBNull.Value && Convert.ToBoolean(dvPhysician[0]["bAdmin"]);
+            authorizeCode = dvPhysician.Count > 0 ? dvPhysician[0]["AuthorizeCode"].ToString().Trim() : "";
+            setMenuItem(bAdmin);
+            // Both only touch the menus for an admin, so they are applied again now that bAdmin is known.
+            dicomEnable(enDcm);
+            norneVanViewEnable(b_norneVanView);
+            showLogo(false);
+
+            update_patientList(physician_id);
+            update_reminderList();
+        }
+
+        /// <summary>
+        /// Writes the log-out time, clears the lists and the names and locks the window behind the
+        /// logo.
+        /// </summary>
+        private void logOut()
+        {
+            if (physicianLog_id > 0) {
+                m_dbAgent.Update_PhysicianLogOut(physicianLog_id, DateTime.Now);
+            }
+            physicianLog_id = 0;
+            physician_id = 0;
+            assistPhysician_id = -1;
+            bAdmin = false;
+            tPhyName.Text = "";
+            tAssist.Text = "";
+            dgPatientList.DataSource = null;
+            dgReminderList.DataSource = null;
+            dsPatient = new DataSet();
+            dsReminder = new DataSet();
+            dvPatient.Table = null;
+            dvReminder.Table = null;
+            tTotalAcc.Text = "";
+            tVisibleRow.Text = "";
+            showLogo(true);
+            setMenuItem(false);
+        }
+
+        private void bLogOut_Click(object sender, EventArgs e)
+        {
+            logOut();
+            showLogin();
+        }
+
+        private void Mainform_Closing(object sender, CancelEventArgs e)
+        {
+            // The layout is saved by Mainform_FormClosed.
+            if (m_dbAgent != null) {
+                logOut();
+            }
+        }
+
+        private void menuSQL_Click(object sender, EventArgs e)
+        {
+            FormEditSql formEdit = new FormEditSql();
+            formEdit.Server = ConfigureFile.read("/colposcopy/config/server");
+            formEdit.Login = ConfigureFile.read("/colposcopy/config/login");
+            formEdit.Password = ConfigureFile.read("/colposcopy/config/password");
+            formEdit.SqlServiceName = ConfigureFile.read("/colposcopy/config/sqlServiceName");
+            formEdit.AutoSqlServiceRun = ConvertToBoolean(ConfigureFile.read("/colposcopy/config/autoSqlService"));
+            if (formEdit.ShowDialog(this) == DialogResult.OK) {
+                ConfigureFile.update("/colposcopy/config/server", formEdit.Server);
+                ConfigureFile.update("/colposcopy/config/login", formEdit.Login);
+                ConfigureFile.update("/colposcopy/config/password", formEdit.Password);
+                ConfigureFile.update("/colposcopy/config/sqlServiceName", formEdit.SqlServiceName);
+                ConfigureFile.update("/colposcopy/config/autoSqlService", formEdit.AutoSqlServiceRun.ToString());
+                MessageBox.Show("บันทึกแล้ว จะใช้ค่าใหม่เมื่อเปิดโปรแกรมครั้งต่อไป\nSaved, the new settings are used at the next start.");
+            }
+            formEdit.Dispose();
+        }
+
+        /// <summary>
+        /// Loads the physician's patients (Get_PatientLog), or every registered patient
+        /// (Get_RegisterPatient) when cbSearchPatList is checked, then applies the search boxes.
+        /// </summary>
+        private void update_patientList(int physicianId)
+        {
+            string table;
+            dsPatient = new DataSet();
+            if (cbSearchPatList.Checked) {
+                m_dbAgent.Get_RegisterPatient(ref dsPatient);
+                table = "Patient";
+            }
+            else {
+                m_dbAgent.Get_PatientLog(physicianId, ref dsPatient);
+                table = "Patient_log";
+            }
+            dvPatient.Table = dsPatient.Tables[table];
+            tTotalAcc.Text = dvPatient.Table.Rows.Count.ToString();
+            searchPatient();
+        }
+
+        /// <summary>
+        /// Keeps the rows whose fields start with every text typed (searchData against
+        /// searchFields). At most recLimit rows go to the grid.
+        /// </summary>
+        private void searchPatient()
+        {
+            if (dvPatient.Table == null) {
+                return;
+            }
+            string filter = "";
+            for (int i = 0; i < searchFields.Length; i++) {
+                if (!String.IsNullOrEmpty(searchData[i])) {
+                    filter += (filter == "" ? "" : " AND ") + searchFields[i] + " LIKE '" + searchData[i].Replace("'", "''") + "%'";
+                }
+            }
+            dvPatient.RowFilter = filter;
+            if (dvPatient.Count > recLimit) {
+                DataTable shown = dvPatient.Table.Clone();
+                for (int i = 0; i < recLimit; i++) {
+                    shown.ImportRow(dvPatient[i].Row);
+                }
+                dgPatientList.DataSource = shown;
+            }
+            else {
+                dgPatientList.DataSource = dvPatient;
+            }
+            tVisibleRow.Text = Math.Min(dvPatient.Count, recLimit).ToString();
+        }
+
+        private void tSearchPatient_TextChanged(object sender, EventArgs e)
+        {
+            searchData[0] = tSearchPatient.Text;
+            searchPatient();
+        }
+
+        private void tSearchHn_TextChanged(object sender, EventArgs e)
+        {
+            searchData[1] = tSearchHn.Text;
+            searchPatient();
+        }
+
+        private void tSearchId_TextChanged(object sender, EventArgs e)
+        {
+            searchData[2] = tSearchId.Text;
+            searchPatient();
+        }
+
+        private void tSearchSurName_TextChanged(object sender, EventArgs e)
+        {
+            searchData[3] = tSearchSurName.Text;
+            searchPatient();
+        }
+
+        private void CbSearchPatList_CheckedChanged(object sender, EventArgs e)
+        {
+            if (m_dbAgent != null && physician_id > 0) {
+                update_patientList(physician_id);
+            }
+        }
+
+        /// <summary>
+        /// Loads the physician's reminders (table Reminder_log) and the status list (table Status)
+        /// into the grid, the status filter and the context menu, then applies the filters.
+        /// </summary>
+        private void update_reminderList()
+        {
+            dsReminder = new DataSet();
+            m_dbAgent.Get_ReminderLog(physician_id, ref dsReminder);
+            DataTable status = dsReminder.Tables["Status"];
+            cbSearchStatus.DataSource = status;
+            cbSearchStatus.DisplayMember = "StatusDes";
+            cbSearchStatus.ValueMember = "Status_id";
+            contextMenuRemind.MenuItems.Clear();
+            foreach (DataRow r in status.Rows) {
+                MenuItem item = new MenuItem(r["StatusDes"].ToString().Trim(), new EventHandler(this.contextMenuRemind_Click));
+                item.Tag = r["Status_id"];
+                contextMenuRemind.MenuItems.Add(item);
+            }
+            dvReminder.Table = dsReminder.Tables["Reminder_log"];
+            dgReminderList.DataSource = dvReminder;
+            searchReminder();
+        }
+
+        /// <summary>
+        /// Keeps the reminders whose name, HN or note holds the typed text and, when cbEnableStatus
+        /// is checked, whose status is the one chosen.
+        /// </summary>
+        private void searchReminder()
+        {
+            if (dvReminder.Table == null) {
+                return;
+            }
+            string filter = "";
+            if (tSearchReminder.Text != "") {
+                string s = tSearchReminder.Text.Replace("'", "''");
+                filter = "(FirstName LIKE '%" + s + "%' OR LastName LIKE '%" + s + "%' OR HN LIKE '%" + s + "%' OR Note LIKE '%" + s + "%')";
+            }
+            if (cbEnableStatus.Checked && cbSearchStatus.SelectedValue != null) {
+                filter += (filter == "" ? "" : " AND ") + "Status_id = " + Convert.ToInt32(cbSearchStatus.SelectedValue);
+            }
+            dvReminder.RowFilter = filter;
+        }
+
+        private void tSearchReminder_TextChanged(object sender, EventArgs e)
+        {
+            searchReminder();
+        }
+
+        private void cbSearchStatus_SelectedValueChanged(object sender, EventArgs e)
+        {
+            searchReminder();
+        }
+
+        private void cbEnableStatus_CheckedChanged(object sender, EventArgs e)
+        {
+            cbSearchStatus.Enabled = cbEnableStatus.Checked;
+            searchReminder();
+        }
+
+        /// <summary>
+        /// Saves the reminder rows changed in the grid (Update_RemiderLog, which writes the table
+        /// "ReminderLog") and reloads the list.
+        /// </summary>
+        private void bReminderUpdate_Click(object sender, EventArgs e)
+        {
+            if (dvReminder.Table == null) {
+                return;
+            }
+            dgReminderList.EndEdit();
+            DataTable changes = dvReminder.Table.GetChanges();
+            if (changes == null) {
+                return;
+            }
+            changes.TableName = "ReminderLog";
+            DataSet ds = new DataSet();
+            ds.Tables.Add(changes);
+            if (m_dbAgent.Update_RemiderLog(ds) == 0) {
+                MessageBox.Show("บันทึกการแจ้งเตือนไม่สำเร็จ\nThe reminders could not be saved.");
+            }
+            update_reminderList();
+        }
+
+        /// <summary>
+        /// The status picked from the context menu is saved at once for each selected reminder
+        /// (Update_RemiderStatus).
+        /// </summary>
+        private void contextMenuRemind_Click(object sender, EventArgs e)
+        {
+            int status_id = Convert.ToInt32(((MenuItem)sender).Tag);
+            foreach (DataGridViewRow row in dgReminderList.SelectedRows) {
+                DataRowView r = (DataRowView)row.DataBoundItem;
+                m_dbAgent.Update_RemiderStatus(Convert.ToInt32(r["ReminderLog_id"]), status_id);
+            }
+            update_reminderList();
+        }
+
 
         private bool checkLicense()
         {
