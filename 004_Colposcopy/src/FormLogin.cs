@@ -8,8 +8,9 @@ namespace Colposcopy
 {
 	/// <summary>
 	/// Login of a physician with the password, and the choice of an assistant. The physician is
-	/// chosen from the list (ComboLogin on) or typed as the login name (ComboLogin off). A wrong
-	/// password is refused on the form itself and the form stays open.
+	/// chosen from the list (ComboLogin on) or typed as the login name (ComboLogin off, or typed
+	/// into the list box); a typed login finds also the physicians hidden from the list, such as
+	/// the administrator. A wrong password is refused on the form itself and the form stays open.
 	/// </summary>
 	public class FormLogin : System.Windows.Forms.Form
 	{
@@ -29,9 +30,9 @@ namespace Colposcopy
 		private System.ComponentModel.Container components = null;
 
 		private DataTable physicianList;
+		private DataTable physicianAll;
 		private bool bComboLogin;
 		private int m_physician_id = -1;
-		private string m_physicianName = "";
 		private int m_assist_id = -1;
 		private string m_assistName = "";
 
@@ -40,13 +41,6 @@ namespace Colposcopy
 			get
 			{
 				return m_physician_id;
-			}
-		}
-		public string PhysicianName
-		{
-			get
-			{
-				return m_physicianName;
 			}
 		}
 		/// <summary>
@@ -68,18 +62,19 @@ namespace Colposcopy
 		}
 
 		/// <summary>
-		/// dsPhysician holds the table "Physician" of Get_PhysicianUnHideList and dsAssist the
+		/// dsUnHideList holds the table "Physician" of Get_PhysicianUnHideList and dsAssist the
 		/// table "PhysicianAssistant" of Get_PhysicianAssistantUnHideList (Physician_id,
-		/// Physician, Login, Password).
+		/// Physician, Login, Password); dsPhysician the table "Physician" of Get_Physician.
 		/// </summary>
-		public FormLogin(DataSet dsPhysician, DataSet dsAssist, bool comboLogin)
+		public FormLogin(DataSet dsUnHideList, DataSet dsPhysician, DataSet dsAssist, bool comboLogin)
 		{
 			//
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
 			bComboLogin = comboLogin;
-			physicianList = dsPhysician.Tables["Physician"];
+			physicianAll = dsPhysician.Tables["Physician"];
+			physicianList = dsUnHideList.Tables["Physician"];
 			cbPhysician.DataSource = physicianList;
 			cbPhysician.DisplayMember = "Physician";
 			cbPhysician.ValueMember = "Physician_id";
@@ -143,7 +138,6 @@ namespace Colposcopy
 			// 
 			// cbPhysician
 			// 
-			this.cbPhysician.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.cbPhysician.Location = new System.Drawing.Point(148, 15);
 			this.cbPhysician.Name = "cbPhysician";
 			this.cbPhysician.Size = new System.Drawing.Size(260, 21);
@@ -244,25 +238,24 @@ namespace Colposcopy
 		#endregion
 
 		/// <summary>
-		/// Finds the physician (the chosen one, or the one whose login was typed, case ignored)
-		/// and compares the password exactly. On a match the form closes with OK; otherwise the
-		/// message is shown and the password is cleared.
+		/// Finds the physician (the one chosen from the list, else the one whose login was typed,
+		/// case ignored) and compares the password exactly. On a match the form closes with OK;
+		/// otherwise the message is shown and the password is cleared.
 		/// </summary>
 		private void bOK_Click(object sender, System.EventArgs e)
 		{
 			DataRow row = null;
-			if (bComboLogin)
+			string typed = (bComboLogin ? cbPhysician.Text : tLogin.Text).Trim();
+			if (bComboLogin && cbPhysician.SelectedItem != null
+				&& ((DataRowView)cbPhysician.SelectedItem).Row["Physician"].ToString() == cbPhysician.Text)
 			{
-				if (cbPhysician.SelectedItem != null)
-				{
-					row = ((DataRowView)cbPhysician.SelectedItem).Row;
-				}
+				row = ((DataRowView)cbPhysician.SelectedItem).Row;
 			}
 			else
 			{
-				foreach (DataRow r in physicianList.Rows)
+				foreach (DataRow r in physicianAll.Rows)
 				{
-					if (String.Equals(r["Login"].ToString().Trim(), tLogin.Text.Trim(), StringComparison.OrdinalIgnoreCase))
+					if (String.Equals(r["Login"].ToString().Trim(), typed, StringComparison.OrdinalIgnoreCase))
 					{
 						row = r;
 						break;
@@ -277,7 +270,6 @@ namespace Colposcopy
 				return;
 			}
 			m_physician_id = Convert.ToInt32(row["Physician_id"]);
-			m_physicianName = row["Physician"].ToString();
 			if (cbAssist.SelectedItem != null && Convert.ToInt32(cbAssist.SelectedValue) != -1)
 			{
 				m_assist_id = Convert.ToInt32(cbAssist.SelectedValue);

@@ -441,7 +441,8 @@ namespace Colposcopy
         private void showLogin()
         {
             dsPhysicianUnHideList = m_dbAgent.Get_PhysicianUnHideList();
-            login = new FormLogin(dsPhysicianUnHideList, m_dbAgent.Get_PhysicianAssistantUnHideList(), bComboLogin);
+            dsPhysician = m_dbAgent.Get_Physician();
+            login = new FormLogin(dsPhysicianUnHideList, dsPhysician, m_dbAgent.Get_PhysicianAssistantUnHideList(), bComboLogin);
             accessAllow = (login.ShowDialog(this) == DialogResult.OK);
             if (!accessAllow) {
                 login.Dispose();
@@ -450,12 +451,11 @@ namespace Colposcopy
             }
             physician_id = login.Physician_id;
             assistPhysician_id = login.AssistPhysician_id;
-            tPhyName.Text = login.PhysicianName;
+            tPhyName.Text = m_dbAgent.Get_PhysicianName(physician_id);
             tAssist.Text = login.AssistName;
             login.Dispose();
             physicianLog_id = m_dbAgent.Add_PhysicianLog(physician_id, DateTime.Now);
 
-            dsPhysician = m_dbAgent.Get_Physician();
             dvPhysician = new DataView(dsPhysician.Tables["Physician"], "Physician_id = " + physician_id, "", DataViewRowState.CurrentRows);
             bAdmin = dvPhysician.Count > 0 && dvPhysician[0]["bAdmin"] != DBNull.Value && Convert.ToBoolean(dvPhysician[0]["bAdmin"]);
             authorizeCode = dvPhysician.Count > 0 ? dvPhysician[0]["AuthorizeCode"].ToString().Trim() : "";
