@@ -7,7 +7,6 @@ using System.Data.SqlTypes;
 using System.IO.Ports;
 using System.Management;
 using System.Resources;
-using MyCommon;
 
 namespace Colposcopy
 {

@@ -1,4 +1,3 @@
-using Common_ItemLib;
 using DbAgent;
 using Microsoft.Win32;
 using System;
@@ -6,8 +5,6 @@ using System.Windows.Forms;
 using System.Drawing.Imaging;
 using System.Resources;
 using System.Management;
-using Microsoft.Office.Interop.Excel;
-using TCPClient;
 using System.IO.Ports;
 using System.ServiceProcess;
 

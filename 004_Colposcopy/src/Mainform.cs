@@ -12,14 +12,9 @@ namespace Colposcopy
     using DbAgent;
     using NorneVan.Dicom.Adapter;
     using NorneVan.Dicom;
-    using NorneVan.Dicom.Pdu;
-    using NorneVan.Dicom.Network;
-    using NorneVan.Dicom.Codec;
-    using NorneVan.Dicom.Log;
 
     using LibConfigureFile;
 
-    using Excel = Microsoft.Office.Interop.Excel;
     using System.Reflection;
     using System.Xml;
     using System.Security.Cryptography;
@@ -597,7 +592,7 @@ namespace Colposcopy
                 sr.Close();
             }
             catch(Exception e){
-                MessageBox.Show("Error: could not import public key: {0}\n" + e.Message);
+                MessageBox.Show(String.Format("Error: could not import public key: {0}\n", e.Message));
                 return false;
             }
             #endregion
