@@ -12,14 +12,9 @@ namespace Colposcopy
     using DbAgent;
     using NorneVan.Dicom.Adapter;
     using NorneVan.Dicom;
-    using NorneVan.Dicom.Pdu;
-    using NorneVan.Dicom.Network;
-    using NorneVan.Dicom.Codec;
-    using NorneVan.Dicom.Log;
 
     using LibConfigureFile;
 
-    using Excel = Microsoft.Office.Interop.Excel;
     using System.Reflection;
     using System.Xml;
     using System.Security.Cryptography;
@@ -410,31 +405,6 @@ namespace Colposcopy
         }
 
         /// <summary>
-        /// Runs once the licence has passed: checks the server and the Colposcopy database
-        /// (FormConfigureDB), opens the agent on it, then offers the login.
-        /// </summary>
-        private void AfterLicenseChecked()
-        {
-            FormConfigureDB formDB = new FormConfigureDB();
-            bool dbOk = formDB.CheckDB(ConfigureFile, this);
-            m_server = formDB.Server;
-            m_login = formDB.Login;
-            m_password = formDB.Password;
-            m_sqlServiceName = formDB.SqlServiceName;
-            b_autoSqlService = formDB.AutoSqlService;
-            formDB.Close();
-            formDB.Dispose();
-            if (!dbOk) {
-                showLogo(true);
-                setMenuItem(false);
-                return;
-            }
-            m_dbAgent = new CDbAgent(m_server, m_login, m_password, "Colposcopy");
-            installUnit_id = Convert.ToInt32(ConfigureFile.read("/colposcopy/config/unitid"));
-            showLogin();
-        }
-
-        /// <summary>
         /// Shows FormLogin. On OK the login is logged (Add_PhysicianLog), the admin flag read from
         /// the physician's row, the menus set and the lists loaded. Cancel ends the program.
         /// </summary>
@@ -502,14 +472,6 @@ namespace Colposcopy
             showLogin();
         }
 
-        private void Mainform_Closing(object sender, CancelEventArgs e)
-        {
-            // The layout is saved by Mainform_FormClosed.
-            if (m_dbAgent != null) {
-                logOut();
-            }
-        }
-
         private void menuSQL_Click(object sender, EventArgs e)
         {
             FormEditSql formEdit = new FormEditSql();
@@ -530,87 +492,6 @@ namespace Colposcopy
         }
 
         /// <summary>
-        /// Loads the physician's patients (Get_PatientLog), or every registered patient
-        /// (Get_RegisterPatient) when cbSearchPatList is checked, then applies the search boxes.
-        /// </summary>
-        private void update_patientList(int physicianId)
-        {
-            string table;
-            dsPatient = new DataSet();
-            if (cbSearchPatList.Checked) {
-                m_dbAgent.Get_RegisterPatient(ref dsPatient);
-                table = "Patient";
-            }
-            else {
-                m_dbAgent.Get_PatientLog(physicianId, ref dsPatient);
-                table = "Patient_log";
-            }
-            dvPatient.Table = dsPatient.Tables[table];
-            tTotalAcc.Text = dvPatient.Table.Rows.Count.ToString();
-            searchPatient();
-        }
-
-        /// <summary>
-        /// Keeps the rows whose fields start with every text typed (searchData against
-        /// searchFields). At most recLimit rows go to the grid.
-        /// </summary>
-        private void searchPatient()
-        {
-            if (dvPatient.Table == null) {
-                return;
-            }
-            string filter = "";
-            for (int i = 0; i < searchFields.Length; i++) {
-                if (!String.IsNullOrEmpty(searchData[i])) {
-                    filter += (filter == "" ? "" : " AND ") + searchFields[i] + " LIKE '" + searchData[i].Replace("'", "''") + "%'";
-                }
-            }
-            dvPatient.RowFilter = filter;
-            if (dvPatient.Count > recLimit) {
-                DataTable shown = dvPatient.Table.Clone();
-                for (int i = 0; i < recLimit; i++) {
-                    shown.ImportRow(dvPatient[i].Row);
-                }
-                dgPatientList.DataSource = shown;
-            }
-            else {
-                dgPatientList.DataSource = dvPatient;
-            }
-            tVisibleRow.Text = Math.Min(dvPatient.Count, recLimit).ToString();
-        }
-
-        private void tSearchPatient_TextChanged(object sender, EventArgs e)
-        {
-            searchData[0] = tSearchPatient.Text;
-            searchPatient();
-        }
-
-        private void tSearchHn_TextChanged(object sender, EventArgs e)
-        {
-            searchData[1] = tSearchHn.Text;
-            searchPatient();
-        }
-
-        private void tSearchId_TextChanged(object sender, EventArgs e)
-        {
-            searchData[2] = tSearchId.Text;
-            searchPatient();
-        }
-
-        private void tSearchSurName_TextChanged(object sender, EventArgs e)
-        {
-            searchData[3] = tSearchSurName.Text;
-            searchPatient();
-        }
-
-        private void CbSearchPatList_CheckedChanged(object sender, EventArgs e)
-        {
-            if (m_dbAgent != null && physician_id > 0) {
-                update_patientList(physician_id);
-            }
-        }
-
-        /// <summary>
         /// Loads the physician's reminders (table Reminder_log) and the status list (table Status)
         /// into the grid, the status filter and the context menu, then applies the filters.
         /// </summary>
@@ -619,9 +500,14 @@ namespace Colposcopy
             dsReminder = new DataSet();
             m_dbAgent.Get_ReminderLog(physician_id, ref dsReminder);
             DataTable status = dsReminder.Tables["Status"];
+            // The status chosen for the filter stays chosen after a reload.
+            object chosen = cbSearchStatus.SelectedValue;
             cbSearchStatus.DataSource = status;
             cbSearchStatus.DisplayMember = "StatusDes";
             cbSearchStatus.ValueMember = "Status_id";
+            if (chosen != null) {
+                cbSearchStatus.SelectedValue = chosen;
+            }
             contextMenuRemind.MenuItems.Clear();
             foreach (DataRow r in status.Rows) {
                 MenuItem item = new MenuItem(r["StatusDes"].ToString().Trim(), new EventHandler(this.contextMenuRemind_Click));
@@ -630,43 +516,7 @@ namespace Colposcopy
             }
             dvReminder.Table = dsReminder.Tables["Reminder_log"];
             dgReminderList.DataSource = dvReminder;
-            searchReminder();
-        }
-
-        /// <summary>
-        /// Keeps the reminders whose name, HN or note holds the typed text and, when cbEnableStatus
-        /// is checked, whose status is the one chosen.
-        /// </summary>
-        private void searchReminder()
-        {
-            if (dvReminder.Table == null) {
-                return;
-            }
-            string filter = "";
-            if (tSearchReminder.Text != "") {
-                string s = tSearchReminder.Text.Replace("'", "''");
-                filter = "(FirstName LIKE '%" + s + "%' OR LastName LIKE '%" + s + "%' OR HN LIKE '%" + s + "%' OR Note LIKE '%" + s + "%')";
-            }
-            if (cbEnableStatus.Checked && cbSearchStatus.SelectedValue != null) {
-                filter += (filter == "" ? "" : " AND ") + "Status_id = " + Convert.ToInt32(cbSearchStatus.SelectedValue);
-            }
-            dvReminder.RowFilter = filter;
-        }
-
-        private void tSearchReminder_TextChanged(object sender, EventArgs e)
-        {
-            searchReminder();
-        }
-
-        private void cbSearchStatus_SelectedValueChanged(object sender, EventArgs e)
-        {
-            searchReminder();
-        }
-
-        private void cbEnableStatus_CheckedChanged(object sender, EventArgs e)
-        {
-            cbSearchStatus.Enabled = cbEnableStatus.Checked;
-            searchReminder();
+            filterReminderList();
         }
 
         /// <summary>
@@ -894,7 +744,7 @@ namespace Colposcopy
                 sr.Close();
             }
             catch(Exception e){
-                MessageBox.Show("Error: could not import public key: {0}\n" + e.Message);
+                MessageBox.Show(String.Format("Error: could not import public key: {0}\n", e.Message));
                 return false;
             }
             #endregion
