@@ -13,7 +13,7 @@ namespace Colposcopy
     /// </summary>
     static class ClassDcmPacs
     {
-        public static void CreateDcmFromPdf(string pdfFileName, int instanceNum, string accessNum, DateTime seriesDateTime, string modality, string patientName, string hn, DateTime patientBirthDate, string AgeVisit, string Physician, string institutionName, string stationName, string studyInstanceUID, DateTime studyDate, string seriesInstanceUID)
+        public static bool CreateDcmFromPdf(string pdfFileName, int instanceNum, string accessNum, DateTime seriesDateTime, string modality, string patientName, string hn, DateTime patientBirthDate, string AgeVisit, string Physician, string institutionName, string stationName, string studyInstanceUID, DateTime studyDate, string seriesInstanceUID)
         {
             // One DCXELM is reused for every tag. Init resets it, and insertElement is called
             // after each Value so each tag is stored before the next Init.
@@ -144,10 +144,12 @@ namespace Colposcopy
                 dcxelm.SetValueFromFile(pdfFileName, 0, (int)fileLen);
                 dcxobj1.insertElement(dcxelm);
                 dcxobj1.saveFile(fileName);
+                return true;
             }
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show(ex.Message + "\nYou may not have Administrator right to create file in directory:" + fileInfo.FullName + "\nPlease setup NorneVan to run as Administrator.");
+                return false;
             }
         }
 
@@ -276,13 +278,13 @@ namespace Colposcopy
         }
 
         /// <summary>
-        /// async void: the caller cannot await completion or observe errors. Only COMException is
-        /// caught, so a bad port string (ushort.Parse) is not caught here.
+        /// Blocks until the send has ended and tells whether the PACS took the file, so the caller
+        /// logs and flags only a finished send. Only COMException is caught, so a bad port string
+        /// (ushort.Parse) reaches the caller.
         /// </summary>
-        public static async void SendToPacs(string dicomFileName, string localAe, string targetAe, string pacsHost, string pacsPort, string logFilePath, string hn)
+        public static bool SendToPacs(string dicomFileName, string localAe, string targetAe, string pacsHost, string pacsPort, string logFilePath, string hn)
         {
 
-            await Task.Run(() =>
             {
                 DCXREQ dcxReq = new DCXREQ();
                 try
@@ -294,6 +296,7 @@ namespace Colposcopy
                     System.Windows.Forms.MessageBox.Show("Send ended.\nSent files: " + iFiles);
                     if (fFiles != "")
                         System.Windows.Forms.MessageBox.Show("Failed files: " + fFiles, "C-STORE");
+                    return fFiles == "";
                 }
                 catch (System.Runtime.InteropServices.COMException ex)
                 {
@@ -308,8 +311,9 @@ namespace Colposcopy
                         objLog.Flush();
                         objLog.Close();
                     }
+                    return false;
                 }
-            });
+            }
         }
     }
 }

@@ -439,16 +439,19 @@ namespace Colposcopy
             // 
             this.mColpoStatRpt.Name = "mColpoStatRpt";
             this.mColpoStatRpt.Text = "Colposcopy Statistic Report";
+            this.mColpoStatRpt.Click += new System.EventHandler(this.mColpoStatRpt_Click);
             // 
             // mnPatVisitRpt
             // 
             this.mnPatVisitRpt.Name = "mnPatVisitRpt";
             this.mnPatVisitRpt.Text = "Patient Visit Report";
+            this.mnPatVisitRpt.Click += new System.EventHandler(this.mnPatVisitRpt_Click);
             // 
             // mnRemindRpt
             // 
             this.mnRemindRpt.Name = "mnRemindRpt";
             this.mnRemindRpt.Text = "Reminder Report";
+            this.mnRemindRpt.Click += new System.EventHandler(this.bRemindReport_Click);
             // 
             // toolStripSeparator6
             // 
@@ -638,6 +641,7 @@ namespace Colposcopy
             this.bVisitReport.TabIndex = 3;
             this.bVisitReport.Text = "Visit Report";
             this.bVisitReport.UseVisualStyleBackColor = true;
+            this.bVisitReport.Click += new System.EventHandler(this.bVisitReport_Click);
             // 
             // splitContainer3 (tabs beside the worklist pane)
             // 
@@ -876,6 +880,7 @@ namespace Colposcopy
             this.bRemindReport.TabIndex = 5;
             this.bRemindReport.Text = "Reminder Report";
             this.bRemindReport.UseVisualStyleBackColor = true;
+            this.bRemindReport.Click += new System.EventHandler(this.bRemindReport_Click);
             // 
             // dgReminderList
             // 

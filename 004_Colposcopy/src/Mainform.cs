@@ -281,6 +281,8 @@ namespace Colposcopy
                 Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "NorneVan", "Logs");
             Directory.CreateDirectory(logdir);
             this.migrationLogFile = Path.Combine(logdir, "migrationLog.txt");
+            // The PACS log: what the report windows and ClassDcmPacs write about each send.
+            this.logFilePath = Path.Combine(logdir, "pacsLog.txt");
 
             // The title becomes, for example, "Colposcopy V.12.1.0(x64)DCM".
             this.Text += " V." + _swVersion;

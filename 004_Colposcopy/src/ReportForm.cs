@@ -10,7 +10,6 @@ using CrystalDecisions.Windows.Forms;
 
 
 using CrystalDecisions.CrystalReports.Engine;
-using mycommon;
 using System.IO;
 using Colposcopy;
 using System.ComponentModel;
@@ -328,7 +327,7 @@ namespace Colposcopy
                     // The PDF is written first, then wrapped. The send below reads the DICOM file
                     // at the PDF path plus ".dcm", for example "...\dicom\file2pacs.pdf.dcm".
                     CrRepDoc.ExportToDisk(ExportFormatType.PortableDocFormat, pdfForDcmFile);
-                    ClassDcmPacs.CreateDcmFromPdf(
+                    if (!ClassDcmPacs.CreateDcmFromPdf(
                                     pdfForDcmFile,
                                     InstanceNum,
                                     AccessNum,
@@ -344,11 +343,11 @@ namespace Colposcopy
                                     StudyInstanceUID,
                                     StudyDate,
                                     SeriesInstanceUID
-                                );
+                                )) return;
                     AppendLog(" [" + HN + "]" + " [Create PDF encapsolate DICOM File (" + pdfForDcmFile + ".dcm success]", LogFilePath);
-                    ClassDcmPacs.SendToPacs(pdfForDcmFile + ".dcm", LocalAe, TargetAe, PacsHost, PacsPort, LogFilePath, HN);
+                    if (!ClassDcmPacs.SendToPacs(pdfForDcmFile + ".dcm", LocalAe, TargetAe, PacsHost, PacsPort, LogFilePath, HN)) return;
                     AppendLog(" [" + HN + "]" + " [Send PDF encapsolate DICOM File (" + pdfForDcmFile + ".dcm to PACS]", LogFilePath);
-                    // This is only reached if both creating and sending return without throwing. A
+                    // This is only reached once the DICOM file was created and the PACS took it. A
                     // failure leaves it false, so the user can try again.
                     alreadySendPacs = true;
                 }
@@ -383,7 +382,7 @@ namespace Colposcopy
             if (rptName == "rptPatientDetail.rpt" | rptName == "rptPatientDetail2.rpt" |
                 rptName == "rptPatientDetail3.rpt" | rptName == "rptOneImage.rpt" |
                 rptName == "rptSeriesImage.rpt" | rptName == "rptSeriesImageOnly.rpt" | rptName == "rptProcedureNotes.rpt" |
-                rptName == "rptPatientDetail4.rpt" | rptName == "rptProcedureNotes2.rpt" | rptName == "rptProcedureNotes2.rpt" | rptName == "rptProcedureNotes2-Edit.rpt")
+                rptName == "rptPatientDetail4.rpt" | rptName == "rptProcedureNotes2.rpt" | rptName == "rptProcedureNotes-Edit.rpt" | rptName == "rptProcedureNotes2-Edit.rpt")
             {
                 if (MessageBox.Show("กรุณายืนยันเพื่อ บันทึกรายงานนี้เก็บในประวัติคนไข้?\n\rPlease confirm to save PDF file to history log!", "WARNING!",
                     MessageBoxButtons.YesNo) == DialogResult.Yes)
@@ -422,7 +421,7 @@ namespace Colposcopy
                         case "rptProcedureNotes2.rpt":
                             reportFileId = "8";
                             break;
-                        case "rptProcedureNotes.rpt-Edit":
+                        case "rptProcedureNotes-Edit.rpt":
                             reportFileId = "9";
                             break;
                         case "rptProcedureNotes2-Edit.rpt":

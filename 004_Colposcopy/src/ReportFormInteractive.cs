@@ -756,12 +756,12 @@ namespace Colposcopy
                     // The PDF must exist on disk before it is wrapped. The wrap must finish before
                     // sending, because SendToPacs reads filePdfPath + ".dcm".
                     CrRepDoc.ExportToDisk(ExportFormatType.PortableDocFormat, filePdfPath);
-                    ClassDcmPacs.CreateDcmFromPdf(filePdfPath, InstanceNum, AccessNum, SeriesDateTime, Modality, PatientName, HN, PatientBirthDate, AgeVisit, Physician, InstitutionName, StationName, StudyInstanceUID, StudyDate, SeriesInstanceUID);
+                    if (!ClassDcmPacs.CreateDcmFromPdf(filePdfPath, InstanceNum, AccessNum, SeriesDateTime, Modality, PatientName, HN, PatientBirthDate, AgeVisit, Physician, InstitutionName, StationName, StudyInstanceUID, StudyDate, SeriesInstanceUID)) return;
                     AppendLog(" [" + HN + "] [Create PDF encapsolate DICOM File (" + filePdfPath + ".dcm success]", LogFilePath);
-                    ClassDcmPacs.SendToPacs(filePdfPath + ".dcm", LocalAe, TargetAe, PacsHost, PacsPort, LogFilePath, HN);
+                    if (!ClassDcmPacs.SendToPacs(filePdfPath + ".dcm", LocalAe, TargetAe, PacsHost, PacsPort, LogFilePath, HN)) return;
                     AppendLog(" [" + HN + "] [Send PDF encapsolate DICOM File (" + filePdfPath + ".dcm to PACS]", LogFilePath);
-                    // The flag is set only when export, wrap and send all returned without an
-                    // exception, so a failed attempt can be retried.
+                    // The flag is set only when the export, the wrap and the send all succeeded, so a
+                    // failed attempt can be retried.
                     alreadySendPacs = true;
                 }
                 catch(Exception ex)
