@@ -66,7 +66,7 @@ namespace Colposcopy
             // The end month is not included, so it is the month after the last visit.
             DataSet ds = m_dbAgent.Get_PatientLogDetail(start.Month.ToString(), start.Year.ToString(),
                 end.Month.ToString(), end.Year.ToString());
-            newReportForm(null).showReport(new ReportDocument(), Application.StartupPath + @"\rptColpoStatistic.rpt", ds, 0, this);
+            newReportForm(null).showReport(new ReportDocument(), path + @"\rptColpoStatistic.rpt", ds, 0, this);
         }
 
         /// <summary>
@@ -94,8 +94,7 @@ namespace Colposcopy
             }
             form.HN = patient["HN"].ToString().Trim();
             form.PatientName = patient["LastName"].ToString().Trim() + "^" + patient["FirstName"].ToString().Trim();
-            bool birthKnown = patient["BirthDate"] != DBNull.Value;
-            if (birthKnown) {
+            if (patient["BirthDate"] != DBNull.Value) {
                 form.PatientBirthDate = Convert.ToDateTime(patient["BirthDate"]);
             }
             DataTable visits = m_dbAgent.Get_PatientLogDetail(Convert.ToInt32(patient["Patient_id"])).Tables[0];
@@ -109,14 +108,6 @@ namespace Colposcopy
                 if (visit["VisitDateTime"] != DBNull.Value) {
                     form.StudyDate = Convert.ToDateTime(visit["VisitDateTime"]);
                     form.SeriesDateTime = form.StudyDate;
-                }
-                if (birthKnown) {
-                    // Age at the visit in DICOM AS form, for example "045Y".
-                    int age = form.StudyDate.Year - form.PatientBirthDate.Year;
-                    if (form.PatientBirthDate > form.StudyDate.AddYears(-age)) {
-                        age--;
-                    }
-                    form.AgeVisit = age.ToString("000") + "Y";
                 }
             }
             return form;
