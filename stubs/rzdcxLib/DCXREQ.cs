@@ -1,7 +1,6 @@
 // Stand-in for RZDCX (rzdcxLib): the network requests (C-ECHO, C-STORE, C-FIND) of DCXREQ, through stubs/Dicom's client.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Runtime.InteropServices;
 using Dicom;
 using Dicom.Network;

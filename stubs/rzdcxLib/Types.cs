@@ -1,5 +1,4 @@
 // Stand-in for RZDCX (rzdcxLib): the UID maker, its UID kinds and the video properties the callers name.
-using System;
 using Dicom;
 
 namespace rzdcxLib
