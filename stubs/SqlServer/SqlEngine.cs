@@ -37,6 +37,7 @@ namespace SqlServerStandIn
 			if (engine.DatabaseExists(name)) throw new SqlErrorException(1801, 16, "Database '" + name + "' already exists. Choose a different database name.");
 			engine.Register(name, file);
 			engine.m_open[name] = engine.OpenFile(file);
+			Run(engine.m_open[name], "PRAGMA synchronous = OFF; PRAGMA journal_mode = MEMORY;");
 			var session = new Session { Database = name, User = "sa" };
 			var sink = new ScriptSink();
 			int n = 0;
@@ -181,7 +182,8 @@ namespace SqlServerStandIn
 			Run(c, "PRAGMA legacy_alter_table = ON; PRAGMA synchronous = NORMAL;");
 			Run(c, "CREATE TABLE IF NOT EXISTS __ss_modules(name TEXT COLLATE NOCASE PRIMARY KEY, type TEXT, definition TEXT);" +
 				"CREATE TABLE IF NOT EXISTS __ss_ident(tbl TEXT COLLATE NOCASE PRIMARY KEY, col TEXT, seed INTEGER, incr INTEGER, last INTEGER);" +
-				"CREATE TABLE IF NOT EXISTS __ss_constraints(name TEXT COLLATE NOCASE PRIMARY KEY, tbl TEXT COLLATE NOCASE, type TEXT);");
+				"CREATE TABLE IF NOT EXISTS __ss_constraints(name TEXT COLLATE NOCASE PRIMARY KEY, tbl TEXT COLLATE NOCASE, type TEXT, ref TEXT COLLATE NOCASE, definition TEXT);" +
+				"PRAGMA foreign_keys = ON;");
 			RegisterFunctions(c);
 			Run(c, CatalogViews);
 			return c;

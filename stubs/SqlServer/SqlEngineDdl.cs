@@ -12,6 +12,8 @@ namespace SqlServerStandIn
 		public long Seed = 1, Incr = 1;
 	}
 
+	sealed class ConDef { public string Name, Type, Ref, Clause; }
+
 	sealed class KeyDef { public string Name; public bool Unique; public List<string> Cols = new List<string>(); }
 
 	public sealed partial class SqlEngine
@@ -80,7 +82,7 @@ namespace SqlServerStandIn
 			if (i >= t.Count || !t[i].IsOp("(")) throw Syntax(t[Math.Min(i, t.Count - 1)]);
 			var cols = new List<ColDef>();
 			var keys = new List<KeyDef>();
-			var cons = new List<(string, string)>();
+			var cons = new List<ConDef>();
 			foreach (var item in SplitArgs(t, i + 1, Close(t, i)))
 			{
 				if (IsConstraintStart(item)) TableConstraint(ctx, item, name, cols, keys, cons);
@@ -90,22 +92,18 @@ namespace SqlServerStandIn
 			Exec(c, "BEGIN");
 			try
 			{
-				Exec(c, "CREATE TABLE " + Q(name) + " (" + string.Join(", ", cols.Select(ColSql)) + ")");
+				Exec(c, "CREATE TABLE " + Q(name) + " (" + string.Join(", ", cols.Select(ColSql).Concat(cons.Where(x => x.Clause != null).Select(x => x.Clause))) + ")");
 				FinishTable(ctx, name, cols, keys, cons);
 				Exec(c, "COMMIT");
 			}
 			catch { Exec(c, "ROLLBACK"); throw; }
 		}
 
-		void FinishTable(Ctx ctx, string table, List<ColDef> cols, List<KeyDef> keys, List<(string, string)> cons)
+		void FinishTable(Ctx ctx, string table, List<ColDef> cols, List<KeyDef> keys, List<ConDef> cons)
 		{
 			var c = Cur(ctx);
 			foreach (var k in keys) CreateKey(c, table, k);
-			foreach (var (n, type) in cons)
-			{
-				if (ObjectType(ctx, n) != null) throw new SqlErrorException(2714, 16, "There is already an object named '" + n + "' in the database.");
-				Exec(c, "INSERT INTO __ss_constraints(name, tbl, type) VALUES (@n, @t, @y)", ("@n", n), ("@t", table), ("@y", type));
-			}
+			AddConstraints(ctx, table, cons);
 			var id = cols.FirstOrDefault(x => x.Identity);
 			Exec(c, "DELETE FROM __ss_ident WHERE tbl = @t", ("@t", table));
 			if (id != null)
@@ -145,7 +143,7 @@ namespace SqlServerStandIn
 		static bool IsConstraintStart(List<Tok> item) =>
 			item.Count > 0 && (item[0].Is("CONSTRAINT") || item[0].Is("PRIMARY") || item[0].Is("UNIQUE") || item[0].Is("FOREIGN") || item[0].Is("CHECK") || item[0].Is("DEFAULT") || item[0].Is("INDEX"));
 
-		ColDef ColumnDef(Ctx ctx, List<Tok> d, string table, List<KeyDef> keys, List<(string, string)> cons)
+		ColDef ColumnDef(Ctx ctx, List<Tok> d, string table, List<KeyDef> keys, List<ConDef> cons)
 		{
 			var col = new ColDef { Name = d[0].V };
 			int i = 1;
@@ -187,19 +185,18 @@ namespace SqlServerStandIn
 					if (d[i].IsOp("(")) i = Close(d, i) + 1;
 					else { if (d[i].IsOp("-")) i++; i++; if (i < d.Count && d[i].IsOp("(")) i = Close(d, i) + 1; }
 					col.Default = "(" + ConstExpr(ctx, d.GetRange(s, i - s)) + ")";
-					if (cname != null) cons.Add((cname, "D"));
+					if (cname != null) cons.Add(new ConDef { Name = cname, Type = "D" });
 					cname = null;
 				}
 				else if (k.Is("REFERENCES") || k.Is("FOREIGN"))
 				{
-					i = SkipReference(d, i);
-					if (cname != null) cons.Add((cname, "F"));
+					cons.Add(ForeignKey(ctx, cname ?? "FK_" + table + "_" + col.Name, new List<string> { col.Name }, d, ref i));
 					cname = null;
 				}
 				else if (k.Is("CHECK"))
 				{
 					i = Close(d, i + 1) + 1;
-					if (cname != null) cons.Add((cname, "C"));
+					if (cname != null) cons.Add(new ConDef { Name = cname, Type = "C" });
 					cname = null;
 				}
 				else if (k.Is("COLLATE")) i += 2;
@@ -210,23 +207,55 @@ namespace SqlServerStandIn
 			return col;
 		}
 
-		static int SkipReference(List<Tok> d, int i)
+		/// <summary>REFERENCES t [(cols)] [ON DELETE|UPDATE action]... as a SQLite table constraint.</summary>
+		ConDef ForeignKey(Ctx ctx, string name, List<string> cols, List<Tok> d, ref int i)
 		{
 			while (i < d.Count && !d[i].Is("REFERENCES")) i++;
 			i++;
-			NameAt(d, ref i);
-			if (i < d.Count && d[i].IsOp("(")) i = Close(d, i) + 1;
+			string refTable = NameAt(d, ref i);
+			List<string> refCols;
+			if (i < d.Count && d[i].IsOp("(")) { refCols = SplitArgs(d, i + 1, Close(d, i)).Select(a => a[0].V).ToList(); i = Close(d, i) + 1; }
+			else refCols = PrimaryKeyColumns(ctx, refTable);
+			string clause = "CONSTRAINT " + Q(name) + " FOREIGN KEY (" + string.Join(", ", cols.Select(Q)) + ") REFERENCES " + Q(refTable) + " (" + string.Join(", ", refCols.Select(Q)) + ")";
 			while (i + 1 < d.Count && d[i].Is("ON") && (d[i + 1].Is("DELETE") || d[i + 1].Is("UPDATE")))
 			{
+				string what = d[i + 1].V.ToUpperInvariant();
 				i += 2;
-				if (i < d.Count && (d[i].Is("NO") || d[i].Is("SET"))) i++;
-				i++;
+				if (i < d.Count && d[i].Is("CASCADE")) { clause += " ON " + what + " CASCADE"; i++; }
+				else if (i + 1 < d.Count && d[i].Is("SET")) { clause += " ON " + what + " SET " + d[i + 1].V.ToUpperInvariant(); i += 2; }
+				else i += 2; // NO ACTION
 			}
 			while (i < d.Count && (d[i].Is("NOT") || d[i].Is("FOR") || d[i].Is("REPLICATION"))) i++;
-			return i;
+			return new ConDef { Name = name, Type = "F", Ref = refTable, Clause = clause };
 		}
 
-		void TableConstraint(Ctx ctx, List<Tok> d, string table, List<ColDef> cols, List<KeyDef> keys, List<(string, string)> cons)
+		List<string> PrimaryKeyColumns(Ctx ctx, string table)
+		{
+			using var cmd = Cur(ctx).CreateCommand();
+			cmd.CommandText = "SELECT ii.name FROM sqlite_master m JOIN pragma_index_info(m.name) ii WHERE m.type = 'index' AND m.tbl_name = @t COLLATE NOCASE AND m.name LIKE 'PK%' ORDER BY ii.seqno";
+			cmd.Parameters.AddWithValue("@t", table);
+			var cols = new List<string>();
+			using (var r = cmd.ExecuteReader()) while (r.Read()) cols.Add(r.GetString(0));
+			if (cols.Count == 0)
+			{
+				cmd.CommandText = "SELECT col FROM __ss_ident WHERE tbl = @t";
+				if (cmd.ExecuteScalar() is string id) cols.Add(id);
+			}
+			if (cols.Count == 0) throw new SqlErrorException(1776, 16, "There are no primary or candidate keys in the referenced table 'dbo." + table + "' that match the referencing column list in the foreign key.");
+			return cols;
+		}
+
+		void AddConstraints(Ctx ctx, string table, List<ConDef> cons)
+		{
+			foreach (var k in cons)
+			{
+				if (ObjectType(ctx, k.Name) != null) throw new SqlErrorException(2714, 16, "There is already an object named '" + k.Name + "' in the database.");
+				Exec(Cur(ctx), "INSERT INTO __ss_constraints(name, tbl, type, ref, definition) VALUES (@n, @t, @y, @r, @d)",
+					("@n", k.Name), ("@t", table), ("@y", k.Type), ("@r", k.Ref), ("@d", k.Clause));
+			}
+		}
+
+		void TableConstraint(Ctx ctx, List<Tok> d, string table, List<ColDef> cols, List<KeyDef> keys, List<ConDef> cons)
 		{
 			int i = 0;
 			string cname = null;
@@ -246,8 +275,14 @@ namespace SqlServerStandIn
 						if (cd != null) cd.NotNull = true;
 					}
 			}
-			else if (d[i].Is("FOREIGN")) cons.Add((cname ?? "FK_" + table + "_" + cons.Count, "F"));
-			else if (d[i].Is("CHECK")) cons.Add((cname ?? "CK_" + table + "_" + cons.Count, "C"));
+			else if (d[i].Is("FOREIGN"))
+			{
+				while (i < d.Count && !d[i].IsOp("(")) i++;
+				var fkCols = SplitArgs(d, i + 1, Close(d, i)).Select(a => a[0].V).ToList();
+				i = Close(d, i) + 1;
+				cons.Add(ForeignKey(ctx, cname ?? "FK_" + table + "_" + string.Join("_", fkCols), fkCols, d, ref i));
+			}
+			else if (d[i].Is("CHECK")) cons.Add(new ConDef { Name = cname ?? "CK_" + table + "_" + cons.Count, Type = "C" });
 			else if (d[i].Is("DEFAULT"))
 			{
 				// DEFAULT expr FOR column
@@ -255,7 +290,7 @@ namespace SqlServerStandIn
 				var cd = cols.FirstOrDefault(x => x.Name.Equals(d[forAt + 1].V, StringComparison.OrdinalIgnoreCase))
 					?? throw new SqlErrorException(1752, 16, "Column '" + d[forAt + 1].V + "' in table '" + table + "' is invalid for creating a default constraint.");
 				cd.Default = "(" + ConstExpr(ctx, d.GetRange(i + 1, forAt - i - 1)) + ")";
-				if (cname != null) cons.Add((cname, "D"));
+				if (cname != null) cons.Add(new ConDef { Name = cname, Type = "D" });
 			}
 			else if (d[i].Is("INDEX")) { }
 		}
@@ -317,12 +352,21 @@ namespace SqlServerStandIn
 					k.Cols.Add(now);
 				}
 			}
+			var fks = new List<string>();
+			using (var cmd = c.CreateCommand())
+			{
+				cmd.CommandText = "SELECT definition FROM __ss_constraints WHERE tbl = @t AND type = 'F'";
+				cmd.Parameters.AddWithValue("@t", table);
+				using var r = cmd.ExecuteReader();
+				while (r.Read()) fks.Add(r.GetString(0));
+			}
 			var copied = cols.Where(x => source.TryGetValue(x.Name, out var s) && s != null).ToList();
+			Exec(c, "PRAGMA foreign_keys = OFF");
 			Exec(c, "BEGIN");
 			try
 			{
 				Exec(c, "DROP TABLE IF EXISTS __ss_rebuild");
-				Exec(c, "CREATE TABLE __ss_rebuild (" + string.Join(", ", cols.Select(ColSql)) + ")");
+				Exec(c, "CREATE TABLE __ss_rebuild (" + string.Join(", ", cols.Select(ColSql).Concat(fks)) + ")");
 				if (copied.Count > 0)
 					Exec(c, "INSERT INTO __ss_rebuild (" + string.Join(", ", copied.Select(x => Q(x.Name))) + ") SELECT " +
 						string.Join(", ", copied.Select(x => Q(source[x.Name]))) + " FROM " + Q(table));
@@ -341,6 +385,7 @@ namespace SqlServerStandIn
 				Exec(c, "COMMIT");
 			}
 			catch { Exec(c, "ROLLBACK"); throw; }
+			finally { Exec(c, "PRAGMA foreign_keys = ON"); }
 		}
 
 		void AlterTable(Ctx ctx, List<Tok> t)
@@ -357,15 +402,14 @@ namespace SqlServerStandIn
 			if (t[i].Is("ADD"))
 			{
 				var keys = new List<KeyDef>();
-				var cons = new List<(string, string)>();
+				var cons = new List<ConDef>();
 				bool rebuild = false;
 				foreach (var item in SplitArgs(t, i + 1, t.Count))
 				{
 					if (IsConstraintStart(item))
 					{
-						int before = cols.Count(x => x.Default != null);
 						TableConstraint(ctx, item, table, cols, keys, cons);
-						rebuild |= item.Any(x => x.Is("DEFAULT"));
+						rebuild |= item.Any(x => x.Is("DEFAULT") || x.Is("FOREIGN"));
 						continue;
 					}
 					if (item.Count > 0 && item[0].Is("COLUMN")) item.RemoveAt(0);
@@ -376,10 +420,16 @@ namespace SqlServerStandIn
 					source[cd.Name] = null;
 					rebuild = true;
 				}
-				if (rebuild) Rebuild(ctx, table, cols, source);
-				Exec(c, "BEGIN");
-				try { FinishKeys(ctx, table, keys, cons); Exec(c, "COMMIT"); }
-				catch { Exec(c, "ROLLBACK"); throw; }
+				foreach (var k in keys)
+					if (ObjectType(ctx, k.Name) != null && !IndexExists(c, k.Name)) throw new SqlErrorException(2714, 16, "There is already an object named '" + k.Name + "' in the database.");
+				AddConstraints(ctx, table, cons);
+				try { if (rebuild) Rebuild(ctx, table, cols, source); }
+				catch
+				{
+					foreach (var k in cons) Exec(c, "DELETE FROM __ss_constraints WHERE name = @n", ("@n", k.Name));
+					throw;
+				}
+				foreach (var k in keys) CreateKey(c, table, k);
 				return;
 			}
 			if (t[i].Is("DROP"))
@@ -416,21 +466,6 @@ namespace SqlServerStandIn
 			throw Refused("ALTER TABLE " + table + " " + Lexer.Text(t.Skip(i).Take(3)));
 		}
 
-		void FinishKeys(Ctx ctx, string table, List<KeyDef> keys, List<(string, string)> cons)
-		{
-			var c = Cur(ctx);
-			foreach (var k in keys)
-			{
-				if (ObjectType(ctx, k.Name) != null && !IndexExists(c, k.Name)) throw new SqlErrorException(2714, 16, "There is already an object named '" + k.Name + "' in the database.");
-				CreateKey(c, table, k);
-			}
-			foreach (var (n, type) in cons)
-			{
-				if (ObjectType(ctx, n) != null) throw new SqlErrorException(2714, 16, "There is already an object named '" + n + "' in the database.");
-				Exec(c, "INSERT INTO __ss_constraints(name, tbl, type) VALUES (@n, @t, @y)", ("@n", n), ("@t", table), ("@y", type));
-			}
-		}
-
 		static bool IndexExists(SqliteConnection c, string name)
 		{
 			using var cmd = c.CreateCommand();
@@ -444,9 +479,17 @@ namespace SqlServerStandIn
 			var c = Cur(ctx);
 			if (IndexExists(c, name)) { Exec(c, "DROP INDEX " + Q(name)); return; }
 			using var cmd = c.CreateCommand();
-			cmd.CommandText = "DELETE FROM __ss_constraints WHERE name = @n";
+			cmd.CommandText = "SELECT tbl, type FROM __ss_constraints WHERE name = @n";
 			cmd.Parameters.AddWithValue("@n", name);
+			string table = null, type = null;
+			using (var r = cmd.ExecuteReader()) if (r.Read()) { table = r.GetString(0); type = r.GetString(1); }
+			cmd.CommandText = "DELETE FROM __ss_constraints WHERE name = @n";
 			if (cmd.ExecuteNonQuery() == 0) throw new SqlErrorException(3728, 16, "'" + name + "' is not a constraint.\r\nCould not drop constraint. See previous errors.");
+			if (type == "F")
+			{
+				var cols = ReadColumns(c, table);
+				Rebuild(ctx, table, cols, cols.ToDictionary(x => x.Name, x => x.Name, StringComparer.OrdinalIgnoreCase));
+			}
 		}
 
 		void CreateIndex(Ctx ctx, List<Tok> t)
@@ -564,7 +607,16 @@ namespace SqlServerStandIn
 				else if (want == "V") Exec(c, "DROP VIEW " + Q(name));
 				else
 				{
-					Exec(c, "DROP TABLE " + Q(name));
+					using (var cmd = c.CreateCommand())
+					{
+						cmd.CommandText = "SELECT name FROM __ss_constraints WHERE type = 'F' AND ref = @n AND tbl <> @n";
+						cmd.Parameters.AddWithValue("@n", name);
+						if (cmd.ExecuteScalar() is string fk)
+							throw new SqlErrorException(3726, 16, "Could not drop object '" + name + "' because it is referenced by a FOREIGN KEY constraint ('" + fk + "').");
+					}
+					Exec(c, "PRAGMA foreign_keys = OFF");
+					try { Exec(c, "DROP TABLE " + Q(name)); }
+					finally { Exec(c, "PRAGMA foreign_keys = ON"); }
 					Exec(c, "DELETE FROM __ss_ident WHERE tbl = @n", ("@n", name));
 					Exec(c, "DELETE FROM __ss_constraints WHERE tbl = @n", ("@n", name));
 				}

@@ -640,6 +640,8 @@ namespace SqlServerStandIn
 				var parts = detail.Substring(28).Split('.');
 				return new SqlErrorException(515, 16, "Cannot insert the value NULL into column '" + parts[parts.Length - 1] + "', table 'dbo." + parts[0] + "'; column does not allow nulls. INSERT fails.\r\nThe statement has been terminated.");
 			}
+			if (detail.StartsWith("FOREIGN KEY constraint failed"))
+				return new SqlErrorException(547, 16, "The " + stmt[0].V.ToUpperInvariant() + " statement conflicted with a FOREIGN KEY constraint.\r\nThe statement has been terminated.");
 			if (detail.Contains("syntax error"))
 			{
 				int n = detail.IndexOf("near \"", StringComparison.Ordinal);
