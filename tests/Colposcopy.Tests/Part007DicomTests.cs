@@ -166,7 +166,7 @@ namespace Colposcopy.Tests
 		}
 
 		[Fact]
-		public void X6_Store_lands_in_pacs_and_reports_missing_file_and_refused_port()
+		public void X6_Store_lands_in_pacs_and_reports_missing_file_refused_rejected_and_timeout()
 		{
 			string dcm = Pdf("ISO_IR 192");
 			Assert.True(_engine.SendToPacs(dcm, Node(_peers.PacsPort), out string message), message);
@@ -179,6 +179,26 @@ namespace Colposcopy.Tests
 			Assert.StartsWith("DICOM file not found", message);
 			Assert.False(_engine.SendToPacs(dcm, Node(_peers.ClosedPort), out message));
 			Assert.StartsWith("C-STORE failed: ", message);
+			Assert.Contains("refused", message);
+
+			// The worklist server takes no storage, so it rejects the association.
+			Assert.False(_engine.SendToPacs(dcm, Node(_peers.WorklistPort, DicomPeersFixture.WorklistAe), out message));
+			Assert.StartsWith("C-STORE failed: ", message);
+			Assert.Contains("Rejected", message);
+
+			// A listener that never answers: the association request times out after the code's 5 s.
+			var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			silent.Start();
+			try
+			{
+				Assert.False(_engine.SendToPacs(dcm, Node(((System.Net.IPEndPoint)silent.LocalEndpoint).Port), out message));
+				Assert.StartsWith("C-STORE failed: ", message);
+				Assert.Contains("timeout", message);
+			}
+			finally
+			{
+				silent.Stop();
+			}
 		}
 
 		[Fact]
@@ -207,6 +227,26 @@ namespace Colposcopy.Tests
 			Assert.False(rejected.IsSuccess);
 			Assert.True(rejected.IsTransferSyntaxRejected);
 			Assert.StartsWith("DicomServer ปฏิเสธการเชื่อมต่อ/Transfer Syntax", rejected.Message);
+		}
+
+		[Fact]
+		public async Task Jpeg_send_saves_and_stores_secondary_capture()
+		{
+			string jpeg = Path.Combine(_dir, "photo.jpg"), saved = Path.Combine(_dir, "photo.dcm");
+			using (var bmp = new Bitmap(6, 4)) bmp.Save(jpeg, ImageFormat.Jpeg);
+			await new StoreImageScu("NORNEVAN_SCU", DicomPeersFixture.Host, _peers.PacsPort).SendJpegAsync(jpeg, "HN000123", "Test^Patient", saved);
+			string dump = Dump(saved);
+			Assert.Contains("(0028,0010) US 4", dump);
+			Assert.Contains("(0028,0011) US 6", dump);
+			Assert.NotNull(_peers.StoredFile(Uid(dump, "0008,0018")));
+		}
+
+		[Fact]
+		public void X10_Engine_factory_gives_fo_dicom_only()
+		{
+			Assert.IsType<FoDicomEngine>(DicomEngineFactory.CreateEngine());
+			Assert.Equal(DicomEngineType.FoDicom, DicomEngineFactory.CreateEngine(DicomEngineType.FoDicom).EngineType);
+			Assert.Throws<NotSupportedException>(() => DicomEngineFactory.CreateEngine(DicomEngineType.Rzdcx));
 		}
 
 		[Fact]
