@@ -348,8 +348,8 @@ namespace BackupDB
                 // detach DB.
                 if (detachDB()) {
 					try {
-                        // When no data file exists at the fixed path, nothing is copied and the
-                        // success line is still written.
+                        // When no data file exists at the fixed path, nothing is copied and that
+                        // is reported instead of the success line.
                         if (File.Exists(orginal_filename))
                         {
                             tStatus.Text += "File Attribute: " + File.GetAttributes(orginal_filename).ToString() + "\r\n";
@@ -359,6 +359,11 @@ namespace BackupDB
                             File.SetAttributes(orginal_filename, FileAttributes.Archive);
                             tStatus.Text += "File Attribute: " + File.GetAttributes(orginal_filename).ToString() + "\r\n";
                             File.Copy(restore_filename, orginal_filename, true);
+                        }
+                        else
+                        {
+                            tStatus.Text += " - Data file not found, nothing restored: " + orginal_filename + "\r\n";
+                            status = false;
                         }
 
 					}

@@ -14,19 +14,27 @@ namespace Colposcopy.Tests
 	/// a fresh data folder with the Colposcopy database made from 004_Colposcopy/data/Colposcopy.sql,
 	/// served on a free loopback port.
 	/// </summary>
-	public sealed class SqlServerFixture : IDisposable
+	public class SqlServerFixture : IDisposable
 	{
 		public readonly string Root, DataDir, DataFile, Server;
 		public readonly string Login = "sa", Password = "Colpo#2024";
 		readonly Process m_process;
 		readonly StringBuilder m_log = new StringBuilder();
 
-		public SqlServerFixture()
+		public SqlServerFixture() : this(null)
+		{
+		}
+
+		/// <summary>dataFile: where the Colposcopy database file is made (a fresh one replaces what is there);
+		/// null for the data folder.</summary>
+		protected SqlServerFixture(string dataFile)
 		{
 			Root = FindRoot();
 			DataDir = Path.Combine(Path.GetTempPath(), "sqlstandin-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataDir);
-			DataFile = Path.Combine(DataDir, "Colposcopy_Data.MDF");
+			DataFile = dataFile ?? Path.Combine(DataDir, "Colposcopy_Data.MDF");
+			Directory.CreateDirectory(Path.GetDirectoryName(DataFile));
+			File.Delete(DataFile);
 			string script = Path.Combine(Root, "004_Colposcopy", "data", "Colposcopy.sql");
 			if (!File.Exists(script))
 			{
