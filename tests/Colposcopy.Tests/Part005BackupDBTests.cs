@@ -13,10 +13,38 @@ namespace Colposcopy.Tests
 {
 	/// <summary>A stand-in of its own whose Colposcopy file is where BackupDB looks: data\Colposcopy_Data.MDF
 	/// beside the executable (here the test host), so backing up copies the very file the server has attached.</summary>
+	/// Without a display (a run without xvfb-run) it starts Xvfb on a free display for the windows.
 	public sealed class BackupServerFixture : SqlServerFixture
 	{
+		readonly System.Diagnostics.Process m_xvfb;
+
 		public BackupServerFixture() : base(Path.Combine(Application.StartupPath, "data", "Colposcopy_Data.MDF"))
 		{
+			if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
+			{
+				return;
+			}
+			int n = 90;
+			while (File.Exists("/tmp/.X11-unix/X" + n) || File.Exists("/tmp/.X" + n + "-lock"))
+			{
+				n++;
+			}
+			m_xvfb = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("Xvfb", ":" + n + " -nolisten tcp") { UseShellExecute = false });
+			for (int i = 0; i < 100 && !File.Exists("/tmp/.X11-unix/X" + n); i++)
+			{
+				Thread.Sleep(100);
+			}
+			Environment.SetEnvironmentVariable("DISPLAY", ":" + n);
+		}
+
+		public override void Dispose()
+		{
+			base.Dispose();
+			if (m_xvfb != null)
+			{
+				m_xvfb.Kill();
+				m_xvfb.Dispose();
+			}
 		}
 	}
 

@@ -83,7 +83,7 @@ namespace Colposcopy.Tests
 			lock (m_log) return m_log.ToString();
 		}
 
-		public void Dispose()
+		public virtual void Dispose()
 		{
 			try
 			{
