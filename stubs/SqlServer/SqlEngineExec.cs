@@ -195,7 +195,7 @@ namespace SqlServerStandIn
 			for (int i = 0; i < r.FieldCount; i++)
 			{
 				var col = ColumnOf(types[i], raw.Select(x => x[i]));
-				col.Name = r.GetName(i);
+				col.Name = UnnamedExpression(r.GetName(i)) ? "" : r.GetName(i);
 				rs.Columns.Add(col);
 			}
 			foreach (var row in raw)
@@ -206,6 +206,10 @@ namespace SqlServerStandIn
 			}
 			return rs;
 		}
+
+		/// <summary>SQL Server gives an expression without an alias no column name; SQLite names it by its text.</summary>
+		static bool UnnamedExpression(string name) =>
+			name.IndexOfAny(new[] { '(', '+', '*', '|', '\'', '@', '=' }) >= 0 || double.TryParse(name, out _);
 
 		SqliteCommand Command(Ctx ctx, string sql, Dictionary<string, object> binds)
 		{
