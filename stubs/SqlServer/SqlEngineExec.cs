@@ -195,7 +195,7 @@ namespace SqlServerStandIn
 			for (int i = 0; i < r.FieldCount; i++)
 			{
 				var col = ColumnOf(types[i], raw.Select(x => x[i]));
-				col.Name = r.GetName(i);
+				col.Name = UnnamedExpression(r.GetName(i)) ? "" : r.GetName(i);
 				rs.Columns.Add(col);
 			}
 			foreach (var row in raw)
@@ -206,6 +206,10 @@ namespace SqlServerStandIn
 			}
 			return rs;
 		}
+
+		/// <summary>SQL Server gives an expression without an alias no column name; SQLite names it by its text.</summary>
+		static bool UnnamedExpression(string name) =>
+			name.IndexOfAny(new[] { '(', '+', '*', '|', '\'', '@', '=' }) >= 0 || double.TryParse(name, out _);
 
 		SqliteCommand Command(Ctx ctx, string sql, Dictionary<string, object> binds)
 		{
@@ -640,6 +644,8 @@ namespace SqlServerStandIn
 				var parts = detail.Substring(28).Split('.');
 				return new SqlErrorException(515, 16, "Cannot insert the value NULL into column '" + parts[parts.Length - 1] + "', table 'dbo." + parts[0] + "'; column does not allow nulls. INSERT fails.\r\nThe statement has been terminated.");
 			}
+			if (detail.StartsWith("FOREIGN KEY constraint failed"))
+				return new SqlErrorException(547, 16, "The " + stmt[0].V.ToUpperInvariant() + " statement conflicted with a FOREIGN KEY constraint.\r\nThe statement has been terminated.");
 			if (detail.Contains("syntax error"))
 			{
 				int n = detail.IndexOf("near \"", StringComparison.Ordinal);
