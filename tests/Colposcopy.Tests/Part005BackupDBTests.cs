@@ -40,6 +40,7 @@ namespace Colposcopy.Tests
 		public override void Dispose()
 		{
 			base.Dispose();
+			File.Delete(DataFile);
 			if (m_xvfb != null)
 			{
 				m_xvfb.Kill();
