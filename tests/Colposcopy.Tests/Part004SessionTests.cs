@@ -175,6 +175,12 @@ namespace Colposcopy.Tests
 				var view = Field<DataView>(main, "dvPatient");
 				Assert.Equal(3, view.Count);
 				Assert.Equal("3", Field<TextBox>(main, "tTotalAcc").Text);
+				// the row limit setting: no more rows than reclimit go to the grid
+				typeof(Mainform).GetField("recLimit", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(main, 2);
+				Call(main, "filterPatientList");
+				Assert.Equal(2, ((DataTable)Field<DataGridView>(main, "dgPatientList").DataSource).Rows.Count);
+				Assert.Equal("2", Field<TextBox>(main, "tVisibleRow").Text);
+				typeof(Mainform).GetField("recLimit", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(main, 600);
 
 				Field<TextBox>(main, "tSearchPatient").Text = "An";
 				Assert.Equal(2, view.Count);
