@@ -257,6 +257,7 @@ namespace Colposcopy
             // 
             this.menuSQL.Name = "menuSQL";
             this.menuSQL.Text = "SQL";
+            this.menuSQL.Click += new System.EventHandler(this.menuSQL_Click);
             // 
             // menuStation
             // 
@@ -475,11 +476,13 @@ namespace Colposcopy
             // 
             this.menuLogout.Name = "menuLogout";
             this.menuLogout.Text = "Logout";
+            this.menuLogout.Click += new System.EventHandler(this.bLogOut_Click);
             // 
             // logoutToolStripMenuItem
             // 
             this.logoutToolStripMenuItem.Name = "logoutToolStripMenuItem";
             this.logoutToolStripMenuItem.Text = "Logout";
+            this.logoutToolStripMenuItem.Click += new System.EventHandler(this.bLogOut_Click);
             // 
             // pictureBox1
             // 
@@ -584,6 +587,7 @@ namespace Colposcopy
             this.bLogOut.TabIndex = 8;
             this.bLogOut.Text = "Log Out";
             this.bLogOut.UseVisualStyleBackColor = true;
+            this.bLogOut.Click += new System.EventHandler(this.bLogOut_Click);
             // 
             // splitContainer2 (patient buttons beside the tabs and the worklist)
             // 
@@ -862,6 +866,7 @@ namespace Colposcopy
             this.bReminderUpdate.TabIndex = 4;
             this.bReminderUpdate.Text = "Update Reminder";
             this.bReminderUpdate.UseVisualStyleBackColor = true;
+            this.bReminderUpdate.Click += new System.EventHandler(this.bReminderUpdate_Click);
             // 
             // bRemindReport
             // 

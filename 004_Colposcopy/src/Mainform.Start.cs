@@ -32,16 +32,39 @@ namespace Colposcopy
         }
 
         /// <summary>
-        /// All that follows a passed licence: database check, login, lists.
+        /// All that follows a passed licence: database check (FormConfigureDB, which starts the
+        /// SQL service when autoSqlService says so and saves what FormEditSql changes), the agent
+        /// on Colposcopy, the installation unit, login, lists.
         /// </summary>
         private void AfterLicenseChecked()
         {
+            FormConfigureDB formDB = new FormConfigureDB();
+            bool dbOk = formDB.CheckDB(ConfigureFile, this);
+            m_server = formDB.Server;
+            m_login = formDB.Login;
+            m_password = formDB.Password;
+            m_sqlServiceName = formDB.SqlServiceName;
+            b_autoSqlService = formDB.AutoSqlService;
+            formDB.Close();
+            formDB.Dispose();
+            if (!dbOk) {
+                showLogo(true);
+                setMenuItem(false);
+                return;
+            }
+            m_dbAgent = new DbAgent.CDbAgent(m_server, m_login, m_password, "Colposcopy");
+            installUnit_id = readConf("unitid", installUnit_id);
+            tMachine.Text = m_dbAgent.Get_InstallUnitName(installUnit_id);
+            showLogin();
         }
 
         private void Mainform_Closing(object sender, CancelEventArgs e)
         {
             // The layout is saved by Mainform_FormClosed.
             exitClick = true;
+            if (m_dbAgent != null) {
+                logOut();
+            }
         }
 
         /// <summary>
@@ -200,6 +223,18 @@ namespace Colposcopy
                 }
             }
             dvPatient.RowFilter = filter;
+            // At most recLimit rows go to the grid.
+            if (dvPatient.Table != null && dvPatient.Count > recLimit) {
+                DataTable shown = dvPatient.Table.Clone();
+                for (int i = 0; i < recLimit; i++) {
+                    shown.ImportRow(dvPatient[i].Row);
+                }
+                dgPatientList.DataSource = shown;
+            }
+            else {
+                dgPatientList.DataSource = dvPatient;
+            }
+            tVisibleRow.Text = Math.Min(dvPatient.Count, recLimit).ToString();
         }
 
         /// <summary>
@@ -207,13 +242,30 @@ namespace Colposcopy
         /// </summary>
         private void CbSearchPatList_CheckedChanged(object sender, EventArgs e)
         {
-            if (m_dbAgent != null) {
+            if (m_dbAgent != null && physician_id > 0) {
                 update_patientList(physician_id);
             }
         }
 
+        /// <summary>
+        /// Loads the physician's patients (Get_PatientLog), or every registered patient
+        /// (Get_RegisterPatient) when cbSearchPatList is checked, then applies the search boxes.
+        /// </summary>
         private void update_patientList(int physicianId)
         {
+            string table;
+            dsPatient = new DataSet();
+            if (cbSearchPatList.Checked) {
+                m_dbAgent.Get_RegisterPatient(ref dsPatient);
+                table = "Patient";
+            }
+            else {
+                m_dbAgent.Get_PatientLog(physicianId, ref dsPatient);
+                table = "Patient_log";
+            }
+            dvPatient.Table = dsPatient.Tables[table];
+            tTotalAcc.Text = dvPatient.Table.Rows.Count.ToString();
+            filterPatientList();
         }
 
         private void showPatientDetail()
