@@ -352,7 +352,7 @@ namespace Colposcopy
 			}
 			else
 			{
-				MessageBox.Show("There is no video clip to be deleted");
+				MessageBox.Show("There is no video clip to be added");
 			}
 		}
 		/* Event click to actual DELETE file

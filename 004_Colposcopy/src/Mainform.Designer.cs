@@ -632,6 +632,7 @@ namespace Colposcopy
             this.bPatientDetail.TabIndex = 2;
             this.bPatientDetail.Text = "Patient Detail";
             this.bPatientDetail.UseVisualStyleBackColor = true;
+            this.bPatientDetail.Click += new System.EventHandler(this.bPatientDetail_Click);
             // 
             // bVisitReport
             // 

@@ -268,9 +268,6 @@ namespace Colposcopy
             filterPatientList();
         }
 
-        private void showPatientDetail()
-        {
-        }
         #endregion
 
         #region reminder filter
