@@ -348,6 +348,11 @@ namespace Colposcopy
 					{
 						OnAddRefListEvent(this, new AddRefListEventArgs(addFile));
 					}
+					// The list is read again so the clips just referred to show their visit and
+					// cannot be deleted as unreferenced.
+					dsClipList = m_dbAgent.Get_PatientClipList(Convert.ToInt32(m_patient_id));
+					dvClip = new DataView(dsClipList.Tables["PatientClipList"]);
+					updateListViewClip();
 				}
 			}
 			else

@@ -317,7 +317,6 @@ namespace Colposcopy
 			// 
 			// FormPatientDetail
 			// 
-			this.AutoScaleBaseSize = new System.Drawing.Size(6, 15);
 			this.ClientSize = new System.Drawing.Size(1200, 790);
 			this.Controls.Add(this.splitContainer1);
 			this.Controls.Add(this.tPatient);
