@@ -323,5 +323,65 @@ namespace Colposcopy.Tests
 			Assert.Equal(keep, Sql("SELECT ClipFileName FROM ClipList WHERE PatientLogDetail_id = @p0", visit).ToString().Trim());
 			Assert.False(File.Exists(Path.Combine(capture, drop)));
 		}
+
+		/// <summary>The rows of the named table the report window's viewer shows.</summary>
+		static DataTable Shown(Form f, string table)
+		{
+			var tabs = (TabControl)f.Controls.Find("tables", true)[0];
+			return tabs.TabPages.Cast<TabPage>().Select(p => (DataTable)((DataGridView)p.Controls[0]).DataSource).Single(t => t.TableName == table);
+		}
+
+		[Fact]
+		public void Images_of_the_visit_go_to_the_PACS_under_the_visits_study_and_its_reports_open_with_manual_entry()
+		{
+			string tag = Tag("Pac");
+			int doc, pat;
+			int visit = Visit(Patient(tag, out doc, out pat), new DateTime(2025, 2, 3, 10, 0, 0));
+			Sql("INSERT INTO ImageList (PatientLogDetail_id, SetDefault, Caption, Comment, Picture) VALUES (@p0, 1, 'one', '', @p1)", visit, Png(Color.Green));
+			Sql("INSERT INTO ImageList (PatientLogDetail_id, SetDefault, Caption, Comment, Picture) VALUES (@p0, 0, 'two', '', @p1)", visit, Png(Color.Blue));
+			string[] before = Directory.GetFiles(peers.StoreDir);
+			var seen = new List<string>();
+			using (Mainform main = Start(doc))
+			{
+				Open(main,
+					Step("FormPatientDetail", f => Click(Find<Button>(f, "bImageToPacs"))),
+					Box(DialogResult.Yes, seen), Box(DialogResult.OK, seen),
+					Step("FormPatientDetail", f => Click(Find<Button>(f, "bRptPatientDetail"))),
+					Step("ReportForm", f =>
+					{
+						Assert.Equal("imp", Shown(f, "PatientLogDetail").Rows.Cast<DataRow>().Single()["Impression"].ToString().Trim());
+						Assert.Equal(2, Shown(f, "ImageList").Rows.Count);
+						f.Close();
+					}),
+					Step("FormPatientDetail", f => Click(Find<Button>(f, "bRptProcedureNotesEdit"))),
+					Step("ReportFormInteractive", f =>
+					{
+						Find<TextBox>(f, "tIndication").Text = "abnormal pap " + tag;
+						foreach (string c in new[] { "cbAcetiwhite", "cbEndocer", "cbComplication" }) Find<ComboBox>(f, c).SelectedIndex = 1;
+						Click(Find<Button>(f, "bSave"));
+						Assert.Equal("abnormal pap " + tag, Shown(f, "ManualEntry").Rows.Cast<DataRow>().Single()["Indicator"]);
+						Click(f.MainMenuStrip.Items["savePDFtoHistoryLogToolStripMenuItem"]);
+					}),
+					Box(DialogResult.Yes, seen), Box(DialogResult.OK, seen),
+					Step("ReportFormInteractive", f => f.Close()),
+					Step("FormPatientDetail", f => Click(Find<Button>(f, "bExit"))));
+			}
+			Assert.StartsWith("Send ended.", seen[1]);
+			string study = Sql("SELECT StudyInstanceUID FROM PatientLogDetail WHERE PatientLogDetail_id = @p0", visit).ToString().Trim();
+			string[] arrived = Directory.GetFiles(peers.StoreDir).Except(before).ToArray();
+			Assert.Equal(2, arrived.Length);
+			foreach (string dcm in arrived)
+			{
+				string dump = DicomPeersFixture.Run("dcmdump", "\"" + dcm + "\"");
+				Assert.Contains("(0020,000d) UI [" + study + "]", dump);
+				Assert.Contains("(0008,0050) SH [CP" + visit + "]", dump);
+				Assert.Contains("(0010,0020) LO [" + tag + "]", dump);
+				Assert.Contains("(0010,1010) AS [045Y]", dump);
+			}
+			Assert.Equal("Save PDF report to History log DONE!", seen[3]);
+			string pdf = Directory.GetFiles(Path.Combine(dir, "history")).Single();
+			Assert.Matches(@"ReportLog" + pat + @"_\d+-\d+-\d+-\d\d-\d\d-\d\d-9\.pdf$", pdf);
+			Assert.Contains(File.ReadAllLines(Path.Combine(dir, "pacs.log")), l => l.Contains("[Send 2 image(s) of visit CP" + visit + " to PACS]"));
+		}
 	}
 }
