@@ -94,6 +94,10 @@ namespace SqlServerStandIn
 				}
 				catch (ReturnSignal) { }
 				catch (SqlErrorException e) { sink.Error(e.Number, e.Severity, e.Message); }
+				catch (Exception e) when (e is not SqlErrorException)
+				{
+					sink.Error(50000, 16, "The SQL Server stand-in failed on this batch: " + e.Message);
+				}
 			}
 		}
 
@@ -113,6 +117,11 @@ namespace SqlServerStandIn
 					return rc;
 				}
 				catch (SqlErrorException e) { sink.Error(e.Number, e.Severity, e.Message); return -6; }
+				catch (Exception e) when (e is not SqlErrorException)
+				{
+					sink.Error(50000, 16, "The SQL Server stand-in failed on " + procName + ": " + e.Message);
+					return -6;
+				}
 			}
 		}
 

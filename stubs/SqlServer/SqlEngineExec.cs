@@ -35,6 +35,12 @@ namespace SqlServerStandIn
 
 		void Exec(Ctx ctx, Node node)
 		{
+			try { ExecNode(ctx, node); }
+			catch (SqliteException e) { throw MapError(e, node is SimpleNode sn ? sn.T : node is IfNode i ? i.Cond : ((WhileNode)node).Cond); }
+		}
+
+		void ExecNode(Ctx ctx, Node node)
+		{
 			switch (node)
 			{
 				case BlockNode b:
@@ -54,8 +60,7 @@ namespace SqlServerStandIn
 					}
 					break;
 				case SimpleNode s:
-					try { ExecSimple(ctx, s.T); }
-					catch (SqliteException e) { throw MapError(e, s.T); }
+					ExecSimple(ctx, s.T);
 					break;
 			}
 		}

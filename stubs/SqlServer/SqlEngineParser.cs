@@ -283,6 +283,7 @@ namespace SqlServerStandIn
 					return true;
 				}
 				if ((t.Is("DELETE") || t.Is("UPDATE")) && (prev.Is("ON") || prev.Is("FOR"))) return false;
+				if (t.Is("IF") && (prev.Is("TABLE") || prev.Is("VIEW") || prev.Is("PROCEDURE") || prev.Is("PROC") || prev.Is("INDEX") || prev.Is("DATABASE") || prev.Is("COLUMN") || prev.Is("CONSTRAINT"))) return false;
 				if (t.Is("SET"))
 				{
 					if (prev.Is("DELETE") || prev.Is("UPDATE")) return false;
