@@ -17,8 +17,9 @@ namespace Colposcopy.Tests
 	public sealed class BackupServerFixture : SqlServerFixture
 	{
 		readonly System.Diagnostics.Process m_xvfb;
+		static string s_lock;
 
-		public BackupServerFixture() : base(Path.Combine(Application.StartupPath, "data", "Colposcopy_Data.MDF"))
+		public BackupServerFixture() : base(Exclusive(Path.Combine(Application.StartupPath, "data", "Colposcopy_Data.MDF")))
 		{
 			if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
 			{
@@ -37,10 +38,38 @@ namespace Colposcopy.Tests
 			Environment.SetEnvironmentVariable("DISPLAY", ":" + n);
 		}
 
+		// Runs of the suite side by side on one machine share the test host's folder, so one run at a
+		// time keeps its database file there (a lock file naming the process; a dead one's is taken over).
+		static string Exclusive(string dataFile)
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(dataFile));
+			s_lock = Path.Combine(Path.GetDirectoryName(dataFile), "colposcopy-tests.lock");
+			for (DateTime end = DateTime.Now.AddMinutes(10); ; Thread.Sleep(500))
+			{
+				try
+				{
+					using (var f = new FileStream(s_lock, FileMode.CreateNew))
+					{
+						byte[] pid = System.Text.Encoding.ASCII.GetBytes(System.Diagnostics.Process.GetCurrentProcess().Id.ToString());
+						f.Write(pid, 0, pid.Length);
+					}
+					return dataFile;
+				}
+				catch (IOException) when (DateTime.Now < end)
+				{
+					try { System.Diagnostics.Process.GetProcessById(int.Parse(File.ReadAllText(s_lock))); }
+					catch (ArgumentException) { File.Delete(s_lock); }
+					catch (FormatException) { }
+					catch (IOException) { }
+				}
+			}
+		}
+
 		public override void Dispose()
 		{
 			base.Dispose();
 			File.Delete(DataFile);
+			File.Delete(s_lock);
 			if (m_xvfb != null)
 			{
 				m_xvfb.Kill();
@@ -140,7 +169,7 @@ namespace Colposcopy.Tests
 			string before = FirstName();
 			var messages = new List<string>();
 			string status = Run("bBackup_Click", m_backup, messages);
-			Assert.Contains(" - Copy backup file succesfully.", status);
+			Assert.True(status.Contains(" - Copy backup file succesfully."), status);
 			Assert.Empty(messages);
 			Assert.Equal(File.ReadAllBytes(m_sql.DataFile), File.ReadAllBytes(m_backup));
 
@@ -151,7 +180,7 @@ namespace Colposcopy.Tests
 			Assert.Equal("Changed", FirstName());
 
 			status = Run("bRestore_Click", m_backup, messages);
-			Assert.Contains(" - Copy restored file succesfully.", status);
+			Assert.True(status.Contains(" - Copy restored file succesfully."), status);
 			Assert.Empty(messages);
 			Assert.Equal(before, FirstName());
 		}
@@ -170,7 +199,7 @@ namespace Colposcopy.Tests
 			{
 				var messages = new List<string>();
 				string status = Run("bRestore_Click", m_backup, messages);
-				Assert.Contains(" - Data file not found, nothing restored: ", status);
+				Assert.True(status.Contains(" - Data file not found, nothing restored: "), status);
 				Assert.DoesNotContain("succesfully", status);
 				// The attach from the missing file then fails and says so.
 				Assert.Single(messages);
