@@ -12,9 +12,10 @@ using Xunit;
 namespace Colposcopy.Tests
 {
 	// 004 behind the licence (JOBS.md C4-C6, C9): the method that follows a passed licence, run on the
-	// SQL Server stand-in; the login dialog is driven from a timer while it is shown.
-	[Collection("sql")]
-	public class Part004SessionTests
+	// SQL Server stand-in; the login dialog is driven from a timer while it is shown. Windows need a
+	// display (xvfb-run).
+	[Collection("WinForms")]
+	public class Part004SessionTests : IClassFixture<SqlServerFixture>
 	{
 		readonly SqlServerFixture db;
 		static int s_seq;
