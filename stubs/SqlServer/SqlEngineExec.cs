@@ -197,19 +197,62 @@ namespace SqlServerStandIn
 			}
 			if (first)
 				for (int i = 0; i < types.Length; i++) types[i] = r.GetDataTypeName(i);
+			var items = SelectItems(t);
 			for (int i = 0; i < r.FieldCount; i++)
 			{
-				var col = ColumnOf(types[i], raw.Select(x => x[i]));
+				var declared = TypeSpec.Decode(types[i]) ?? (items.Count == r.FieldCount ? ItemType(ctx, items[i]) : null);
+				var col = declared != null ? declared.Column() : ColumnOf(types[i], raw.Select(x => x[i]));
 				col.Name = UnnamedExpression(r.GetName(i)) ? "" : r.GetName(i);
 				rs.Columns.Add(col);
 			}
 			foreach (var row in raw)
 			{
 				var outRow = new object[row.Length];
-				for (int i = 0; i < row.Length; i++) outRow[i] = FromDb(row[i], rs.Columns[i].Kind, ctx);
+				for (int i = 0; i < row.Length; i++)
+				{
+					outRow[i] = FromDb(row[i], rs.Columns[i].Kind, ctx);
+					if (outRow[i] is decimal m) outRow[i] = Math.Round(m, rs.Columns[i].Kind == SqlKind.Money ? 4 : rs.Columns[i].Scale, MidpointRounding.AwayFromZero);
+				}
 				rs.Rows.Add(outRow);
 			}
 			return rs;
+		}
+
+		/// <summary>The items of the first select list of a query (empty when it holds a *).</summary>
+		static List<List<Tok>> SelectItems(List<Tok> t)
+		{
+			int i = 1;
+			if (i < t.Count && (t[i].Is("DISTINCT") || t[i].Is("ALL"))) i++;
+			if (i < t.Count && t[i].Is("TOP")) { i += t[i + 1].IsOp("(") ? Close(t, i + 1) - i + 1 : 2; if (i < t.Count && t[i].Is("PERCENT")) i++; }
+			int depth = 0, end = i;
+			for (; end < t.Count; end++)
+			{
+				if (t[end].IsOp("(")) depth++;
+				else if (t[end].IsOp(")")) depth--;
+				else if (depth == 0 && (t[end].Is("FROM") || t[end].Is("INTO") || t[end].Is("WHERE") || t[end].Is("UNION") || t[end].Is("ORDER") || t[end].Is("GROUP"))) break;
+			}
+			var items = SplitArgs(t, i, end);
+			return items.Any(x => x.Any(k => k.IsOp("*") && x.Count <= 3)) ? new List<List<Tok>>() : items;
+		}
+
+		/// <summary>The type of a select item that is a variable or a CAST/CONVERT, as SQL Server types it.</summary>
+		static TypeSpec ItemType(Ctx ctx, List<Tok> item)
+		{
+			int n = item.Count;
+			if (n >= 3 && item[n - 2].Is("AS")) n -= 2;
+			else if (n >= 2 && (item[n - 1].IsName || item[n - 1].K == TK.Str) && !item[n - 2].IsOp(".")) n -= 1;
+			if (n == 1 && item[0].K == TK.Var && ctx.Vars.TryGetValue(item[0].V, out var v)) return v.Type;
+			if (n > 3 && (item[0].Is("CONVERT") || item[0].Is("CAST")) && item[1].IsOp("(") && Close(item, 1) == n - 1)
+			{
+				try
+				{
+					int p = 2;
+					if (item[0].Is("CAST")) { int depth = 0; for (p = 2; p < n; p++) { if (item[p].IsOp("(")) depth++; if (item[p].IsOp(")")) depth--; if (depth == 0 && item[p].Is("AS")) { p++; break; } } }
+					return TypeSpec.Parse(item, ref p);
+				}
+				catch (SqlErrorException) { return null; }
+			}
+			return null;
 		}
 
 		/// <summary>SQL Server gives an expression without an alias no column name; SQLite names it by its text.</summary>
