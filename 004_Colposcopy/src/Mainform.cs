@@ -12,14 +12,9 @@ namespace Colposcopy
     using DbAgent;
     using NorneVan.Dicom.Adapter;
     using NorneVan.Dicom;
-    using NorneVan.Dicom.Pdu;
-    using NorneVan.Dicom.Network;
-    using NorneVan.Dicom.Codec;
-    using NorneVan.Dicom.Log;
 
     using LibConfigureFile;
 
-    using Excel = Microsoft.Office.Interop.Excel;
     using System.Reflection;
     using System.Xml;
     using System.Security.Cryptography;
@@ -409,6 +404,158 @@ namespace Colposcopy
             }
         }
 
+        /// <summary>
+        /// Shows FormLogin. On OK the login is logged (Add_PhysicianLog), the admin flag read from
+        /// the physician's row, the menus set and the lists loaded. Cancel ends the program.
+        /// </summary>
+        private void showLogin()
+        {
+            dsPhysicianUnHideList = m_dbAgent.Get_PhysicianUnHideList();
+            dsPhysician = m_dbAgent.Get_Physician();
+            login = new FormLogin(dsPhysicianUnHideList, dsPhysician, m_dbAgent.Get_PhysicianAssistantUnHideList(), bComboLogin);
+            accessAllow = (login.ShowDialog(this) == DialogResult.OK);
+            if (!accessAllow) {
+                login.Dispose();
+                appExit();
+                return;
+            }
+            physician_id = login.Physician_id;
+            assistPhysician_id = login.AssistPhysician_id;
+            tPhyName.Text = m_dbAgent.Get_PhysicianName(physician_id);
+            tAssist.Text = login.AssistName;
+            login.Dispose();
+            physicianLog_id = m_dbAgent.Add_PhysicianLog(physician_id, DateTime.Now);
+
+            dvPhysician = new DataView(dsPhysician.Tables["Physician"], "Physician_id = " + physician_id, "", DataViewRowState.CurrentRows);
+            bAdmin = dvPhysician.Count > 0 && dvPhysician[0]["bAdmin"] != DBNull.Value && Convert.ToBoolean(dvPhysician[0]["bAdmin"]);
+            authorizeCode = dvPhysician.Count > 0 ? dvPhysician[0]["AuthorizeCode"].ToString().Trim() : "";
+            setMenuItem(bAdmin);
+            // Both only touch the menus for an admin, so they are applied again now that bAdmin is known.
+            dicomEnable(enDcm);
+            norneVanViewEnable(b_norneVanView);
+            showLogo(false);
+
+            update_patientList(physician_id);
+            update_reminderList();
+        }
+
+        /// <summary>
+        /// Writes the log-out time, clears the lists and the names and locks the window behind the
+        /// logo.
+        /// </summary>
+        private void logOut()
+        {
+            if (physicianLog_id > 0) {
+                m_dbAgent.Update_PhysicianLogOut(physicianLog_id, DateTime.Now);
+            }
+            physicianLog_id = 0;
+            physician_id = 0;
+            assistPhysician_id = -1;
+            bAdmin = false;
+            tPhyName.Text = "";
+            tAssist.Text = "";
+            dgPatientList.DataSource = null;
+            dgReminderList.DataSource = null;
+            dsPatient = new DataSet();
+            dsReminder = new DataSet();
+            dvPatient.Table = null;
+            dvReminder.Table = null;
+            tTotalAcc.Text = "";
+            tVisibleRow.Text = "";
+            showLogo(true);
+            setMenuItem(false);
+        }
+
+        private void bLogOut_Click(object sender, EventArgs e)
+        {
+            logOut();
+            showLogin();
+        }
+
+        private void menuSQL_Click(object sender, EventArgs e)
+        {
+            FormEditSql formEdit = new FormEditSql();
+            formEdit.Server = ConfigureFile.read("/colposcopy/config/server");
+            formEdit.Login = ConfigureFile.read("/colposcopy/config/login");
+            formEdit.Password = ConfigureFile.read("/colposcopy/config/password");
+            formEdit.SqlServiceName = ConfigureFile.read("/colposcopy/config/sqlServiceName");
+            formEdit.AutoSqlServiceRun = ConvertToBoolean(ConfigureFile.read("/colposcopy/config/autoSqlService"));
+            if (formEdit.ShowDialog(this) == DialogResult.OK) {
+                ConfigureFile.update("/colposcopy/config/server", formEdit.Server);
+                ConfigureFile.update("/colposcopy/config/login", formEdit.Login);
+                ConfigureFile.update("/colposcopy/config/password", formEdit.Password);
+                ConfigureFile.update("/colposcopy/config/sqlServiceName", formEdit.SqlServiceName);
+                ConfigureFile.update("/colposcopy/config/autoSqlService", formEdit.AutoSqlServiceRun.ToString());
+                MessageBox.Show("บันทึกแล้ว จะใช้ค่าใหม่เมื่อเปิดโปรแกรมครั้งต่อไป\nSaved, the new settings are used at the next start.");
+            }
+            formEdit.Dispose();
+        }
+
+        /// <summary>
+        /// Loads the physician's reminders (table Reminder_log) and the status list (table Status)
+        /// into the grid, the status filter and the context menu, then applies the filters.
+        /// </summary>
+        private void update_reminderList()
+        {
+            dsReminder = new DataSet();
+            m_dbAgent.Get_ReminderLog(physician_id, ref dsReminder);
+            DataTable status = dsReminder.Tables["Status"];
+            // The status chosen for the filter stays chosen after a reload.
+            object chosen = cbSearchStatus.SelectedValue;
+            cbSearchStatus.DataSource = status;
+            cbSearchStatus.DisplayMember = "StatusDes";
+            cbSearchStatus.ValueMember = "Status_id";
+            if (chosen != null) {
+                cbSearchStatus.SelectedValue = chosen;
+            }
+            contextMenuRemind.MenuItems.Clear();
+            foreach (DataRow r in status.Rows) {
+                MenuItem item = new MenuItem(r["StatusDes"].ToString().Trim(), new EventHandler(this.contextMenuRemind_Click));
+                item.Tag = r["Status_id"];
+                contextMenuRemind.MenuItems.Add(item);
+            }
+            dvReminder.Table = dsReminder.Tables["Reminder_log"];
+            dgReminderList.DataSource = dvReminder;
+            filterReminderList();
+        }
+
+        /// <summary>
+        /// Saves the reminder rows changed in the grid (Update_RemiderLog, which writes the table
+        /// "ReminderLog") and reloads the list.
+        /// </summary>
+        private void bReminderUpdate_Click(object sender, EventArgs e)
+        {
+            if (dvReminder.Table == null) {
+                return;
+            }
+            dgReminderList.EndEdit();
+            DataTable changes = dvReminder.Table.GetChanges();
+            if (changes == null) {
+                return;
+            }
+            changes.TableName = "ReminderLog";
+            DataSet ds = new DataSet();
+            ds.Tables.Add(changes);
+            if (m_dbAgent.Update_RemiderLog(ds) == 0) {
+                MessageBox.Show("บันทึกการแจ้งเตือนไม่สำเร็จ\nThe reminders could not be saved.");
+            }
+            update_reminderList();
+        }
+
+        /// <summary>
+        /// The status picked from the context menu is saved at once for each selected reminder
+        /// (Update_RemiderStatus).
+        /// </summary>
+        private void contextMenuRemind_Click(object sender, EventArgs e)
+        {
+            int status_id = Convert.ToInt32(((MenuItem)sender).Tag);
+            foreach (DataGridViewRow row in dgReminderList.SelectedRows) {
+                DataRowView r = (DataRowView)row.DataBoundItem;
+                m_dbAgent.Update_RemiderStatus(Convert.ToInt32(r["ReminderLog_id"]), status_id);
+            }
+            update_reminderList();
+        }
+
 
         private bool checkLicense()
         {
@@ -597,7 +744,7 @@ namespace Colposcopy
                 sr.Close();
             }
             catch(Exception e){
-                MessageBox.Show("Error: could not import public key: {0}\n" + e.Message);
+                MessageBox.Show(String.Format("Error: could not import public key: {0}\n", e.Message));
                 return false;
             }
             #endregion
