@@ -262,6 +262,13 @@ namespace SqlServerStandIn
 					return 0;
 				case "sp_refreshview":
 					return 0;
+				case "sp_executesql":
+				{
+					var ps = args.Select(a => new RpcParameter { Name = a.Name, Value = a.Value, IsOutput = a.Output, Kind = SqlKind.NVarChar }).ToList();
+					ExecuteSql(ctx, ps);
+					for (int i = 0; i < args.Count; i++) if (args[i].Output) args[i].Value = ToDb(ps[i].Value, false, ctx);
+					return 0;
+				}
 				case "sp_configure":
 					throw Refused("EXEC sp_configure (server settings)");
 			}
