@@ -159,6 +159,31 @@ namespace Colposcopy.Tests
 				Assert.True(Field<ToolStripMenuItem>(main, "menuSQL").Enabled);
 				// the licence said nothing of DICOM: the admin's PACS menu stays as the licence left it
 				Assert.Equal(Field<bool>(main, "enDcm"), Field<ToolStripMenuItem>(main, "menuPacs").Enabled);
+
+				// the SQL menu opens FormEditSql on the settings and saves what it changes
+				string shownServer = null;
+				var timer = new Timer { Interval = 100 };
+				timer.Tick += (s, e) =>
+				{
+					foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
+					{
+						if (f is FormEditSql)
+						{
+							shownServer = Control<TextBox>(f, "tServer").Text;
+							Control<TextBox>(f, "tSqlServiceName").Text = "MSSQL$TEST";
+							Control<Button>(f, "bOK").PerformClick();
+						}
+						else if (f.GetType().Name.Contains("MessageBox"))
+						{
+							f.Close();
+						}
+					}
+				};
+				timer.Start();
+				Field<ToolStripMenuItem>(main, "menuSQL").PerformClick();
+				timer.Dispose();
+				Assert.Equal(db.Server, shownServer);
+				Assert.Equal("MSSQL$TEST", Mainform.ConfigureFile.read("/colposcopy/config/sqlServiceName"));
 			}
 		}
 
