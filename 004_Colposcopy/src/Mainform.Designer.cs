@@ -248,6 +248,7 @@ namespace Colposcopy
             // 
             this.mnuHideMwl.Name = "mnuHideMwl";
             this.mnuHideMwl.Text = "Hide MWL Pane";
+            this.mnuHideMwl.Click += new System.EventHandler(this.mnuHideMwl_Click);
             // 
             // toolStripSeparator2
             // 
@@ -419,6 +420,7 @@ namespace Colposcopy
             // 
             this.testDCMFileToolStripMenuItem.Name = "testDCMFileToolStripMenuItem";
             this.testDCMFileToolStripMenuItem.Text = "Test DCM File";
+            this.testDCMFileToolStripMenuItem.Click += new System.EventHandler(this.testDCMFileToolStripMenuItem_Click);
             // 
             // toolStripSeparator5
             // 
@@ -611,6 +613,7 @@ namespace Colposcopy
             this.bPatientAdd.TabIndex = 0;
             this.bPatientAdd.Text = "Add Patient";
             this.bPatientAdd.UseVisualStyleBackColor = true;
+            this.bPatientAdd.Click += new System.EventHandler(this.bPatientAdd_Click);
             // 
             // bPatientEdit
             // 
@@ -620,6 +623,7 @@ namespace Colposcopy
             this.bPatientEdit.TabIndex = 1;
             this.bPatientEdit.Text = "Edit Patient";
             this.bPatientEdit.UseVisualStyleBackColor = true;
+            this.bPatientEdit.Click += new System.EventHandler(this.bPatientEdit_Click);
             // 
             // bPatientDetail
             // 
@@ -1035,6 +1039,7 @@ namespace Colposcopy
             this.QueryBtn.TabIndex = 12;
             this.QueryBtn.Text = "Query";
             this.QueryBtn.UseVisualStyleBackColor = true;
+            this.QueryBtn.Click += new System.EventHandler(this.QueryBtn_Click);
             // 
             // PicWait
             // 
@@ -1120,6 +1125,7 @@ namespace Colposcopy
             this.dgvWorklist.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.FullRowSelect;
             this.dgvWorklist.Size = new System.Drawing.Size(417, 176);
             this.dgvWorklist.TabIndex = 0;
+            this.dgvWorklist.SelectionChanged += new System.EventHandler(this.dgvWorklist_SelectionChanged);
             // 
             // tMWL
             // 

@@ -299,6 +299,7 @@ namespace Colposcopy
             cbEnableStatus.CheckedChanged += new EventHandler(this.cbEnableStatus_CheckedChanged);
 
             tMwlSearchHn.TextChanged += new EventHandler(this.TMwlSearchHn_TextChanged);
+            rq = worklistTable();
 
             path = System.Windows.Forms.Application.StartupPath;
             // The config file sits beside the executable.

@@ -117,9 +117,9 @@ namespace NorneVan.Dicom
                 return "";
             }
 
-            // The digits follow the culture's calendar. A culture whose default calendar is Thai
-            // Buddhist writes Buddhist Era years, for example 2567 instead of 2024.
-            var culture = new CultureInfo(string.IsNullOrWhiteSpace(c.Culture) ? "en-US" : c.Culture.Trim());
+            // DICOM dates are Gregorian, so they are written in the invariant culture: c.Culture's
+            // calendar (th-TH: Buddhist Era years, 2567 for 2024) would match nothing.
+            var culture = CultureInfo.InvariantCulture;
 
             if (c.ExactDateEnabled && c.ExactDate.HasValue)
             {
