@@ -94,6 +94,10 @@ namespace SqlServerStandIn
 				}
 				catch (ReturnSignal) { }
 				catch (SqlErrorException e) { sink.Error(e.Number, e.Severity, e.Message); }
+				catch (Exception e) when (e is not SqlErrorException)
+				{
+					sink.Error(50000, 16, "The SQL Server stand-in failed on this batch: " + e.Message);
+				}
 			}
 		}
 
@@ -113,6 +117,11 @@ namespace SqlServerStandIn
 					return rc;
 				}
 				catch (SqlErrorException e) { sink.Error(e.Number, e.Severity, e.Message); return -6; }
+				catch (Exception e) when (e is not SqlErrorException)
+				{
+					sink.Error(50000, 16, "The SQL Server stand-in failed on " + procName + ": " + e.Message);
+					return -6;
+				}
 			}
 		}
 
@@ -253,6 +262,13 @@ namespace SqlServerStandIn
 					return 0;
 				case "sp_refreshview":
 					return 0;
+				case "sp_executesql":
+				{
+					var ps = args.Select(a => new RpcParameter { Name = a.Name, Value = a.Value, IsOutput = a.Output, Kind = SqlKind.NVarChar }).ToList();
+					ExecuteSql(ctx, ps);
+					for (int i = 0; i < args.Count; i++) if (args[i].Output) args[i].Value = ToDb(ps[i].Value, false, ctx);
+					return 0;
+				}
 				case "sp_configure":
 					throw Refused("EXEC sp_configure (server settings)");
 			}
