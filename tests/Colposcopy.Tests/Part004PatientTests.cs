@@ -14,10 +14,10 @@ using Xunit;
 namespace Colposcopy.Tests
 {
 	// 004 add and edit patients, the worklist pane and "Test DCM File" (JOBS.md C7, C10, C13), behind the
-	// licence: the method that follows a passed licence, on the SQL Server stand-in, with this class's own
-	// dcmtk peers (one more worklist entry, a Thai name "initial^name^surname"). Dialogs are answered from a timer.
-	[Collection("sql")]
-	public class Part004PatientTests : IClassFixture<DicomPeersFixture>, IDisposable
+	// licence: the method that follows a passed licence, on this class's own SQL Server stand-in and dcmtk peers
+	// (one more worklist entry, a Thai name "initial^name^surname"). Dialogs are answered from a timer.
+	[Collection("WinForms")]
+	public class Part004PatientTests : IClassFixture<SqlServerFixture>, IClassFixture<DicomPeersFixture>, IDisposable
 	{
 		readonly SqlServerFixture db;
 		readonly DicomPeersFixture peers;
