@@ -49,29 +49,36 @@ namespace Colposcopy.Tests
 			return messages;
 		}
 
-		// colposcopy.conf and license.xml sit beside the executable (here the test host, see StartupPathLock).
-		static string Conf { get { return Application.StartupPath + "\\colposcopy.conf"; } }
+		// license.xml sits beside the executable (here the test host, see StartupPathLock). The
+		// constructor points ConfigureFile at colposcopy.conf there; other tests' runs write that
+		// file too, so each test moves it to a folder of its own (NewMainform).
 		static string License { get { return Application.StartupPath + "\\license.xml"; } }
+		readonly string Conf = Path.Combine(Path.GetTempPath(), "start" + Guid.NewGuid().ToString("N"), "colposcopy.conf");
 
-		public Part004StartTests() { Clean(); }
-
-		static void Clean()
+		public Part004StartTests()
 		{
-			File.Delete(Conf);
-			File.Delete(Conf + ".bak");
+			Directory.CreateDirectory(Path.GetDirectoryName(Conf));
 			File.Delete(License);
 		}
 
 		public void Dispose()
 		{
-			Clean();
+			Directory.Delete(Path.GetDirectoryName(Conf), true);
+			File.Delete(License);
+		}
+
+		Mainform NewMainform()
+		{
+			var form = new Mainform();
+			Mainform.ConfigureFile = new ClassConfigureFile(Conf);
+			return form;
 		}
 
 		[Fact]
 		public void Start_without_conf_writes_defaults_then_stays_locked_behind_licence()
 		{
 			var messages = Run(() => {
-				using (var form = new Mainform()) {
+				using (var form = NewMainform()) {
 					form.Show();
 					Assert.Equal("Colposcopy V.12.1.0(x64)DCM", form.Text);
 					Assert.Equal("104", Get<string>(form, "pacsPort"));
@@ -98,7 +105,7 @@ namespace Colposcopy.Tests
 			File.WriteAllText(Conf + ".bak", "<?xml version=\"1.0\"?><colposcopy><config><pacsPort>11112</pacsPort>"
 				+ "<autoSqlService>any text</autoSqlService><ComboLogin>1</ComboLogin><DicomEngine>rzdcx</DicomEngine></config></colposcopy>");
 			var messages = Run(() => {
-				using (var form = new Mainform()) {
+				using (var form = NewMainform()) {
 					Call(form, "Mainform_Load", form, EventArgs.Empty);
 					Assert.Equal("11112", Get<string>(form, "pacsPort"));
 					Assert.False(Get<bool>(form, "b_autoSqlService"));
@@ -126,7 +133,7 @@ namespace Colposcopy.Tests
 			}
 			bool licence = true, signature = true;
 			var messages = Run(() => {
-				using (var form = new Mainform()) {
+				using (var form = NewMainform()) {
 					licence = (bool)Call(form, "checkLicense");
 					signature = (bool)Call(form, "checkSignature");
 				}
@@ -141,7 +148,7 @@ namespace Colposcopy.Tests
 		public void Layout_is_saved_on_close_and_restored_on_next_start()
 		{
 			Run(() => {
-				using (var form = new Mainform()) {
+				using (var form = NewMainform()) {
 					form.Show();
 					Get<SplitContainer>(form, "splitContainer4").SplitterDistance = 100;
 					Get<SplitContainer>(form, "splitContainer6").SplitterDistance = 200;
@@ -155,7 +162,7 @@ namespace Colposcopy.Tests
 			Assert.Equal("False", conf.read("/colposcopy/config/HideMwlPane"));
 			Assert.Equal("30,40", conf.read("/colposcopy/config/MainLocation"));
 			Run(() => {
-				using (var form = new Mainform()) {
+				using (var form = NewMainform()) {
 					form.Show();
 					Assert.Equal(100, Get<SplitContainer>(form, "splitContainer4").SplitterDistance);
 					Assert.Equal(200, Get<SplitContainer>(form, "splitContainer6").SplitterDistance);
@@ -170,7 +177,7 @@ namespace Colposcopy.Tests
 		public void Patient_and_reminder_filters_narrow_the_lists()
 		{
 			Run(() => {
-				using (var form = new Mainform()) {
+				using (var form = NewMainform()) {
 					var patients = new DataTable("Patient_log");
 					foreach (string c in new[] { "FirstName", "LastName", "HN", "IdCard" }) patients.Columns.Add(c);
 					patients.Rows.Add("Somsri", "O'Neil", "HN001", "3100");
