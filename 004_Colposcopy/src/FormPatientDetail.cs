@@ -348,9 +348,9 @@ namespace Colposcopy
 		private void addButton(Button b, string name, string text, int row, EventHandler click)
 		{
 			b.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
-			b.Location = new System.Drawing.Point(5 + (row % 2) * 185, 525 + (row / 2) * 32);
+			b.Location = new System.Drawing.Point(5 + (row % 2) * 170, 525 + (row / 2) * 32);
 			b.Name = name;
-			b.Size = new System.Drawing.Size(180, 28);
+			b.Size = new System.Drawing.Size(165, 28);
 			b.Text = text;
 			b.Click += click;
 		}
