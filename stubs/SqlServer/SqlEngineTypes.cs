@@ -204,7 +204,7 @@ namespace SqlServerStandIn
 			if (ts != null) return ts.Column();
 			var vals = values.Where(v => v != null).ToList();
 			if (vals.Count == 0)
-				return decl is "TEXT" ? TypeSpec.NVarCharMax.Column() : new ColumnInfo { Kind = SqlKind.Int };
+				return decl is "TEXT" ? TypeSpec.NVarCharMax.Column() : new ColumnInfo { Kind = SqlKind.NVarChar, MaxLength = 4000 };
 			if (vals.All(v => v is long)) return new ColumnInfo { Kind = vals.All(v => (long)v >= int.MinValue && (long)v <= int.MaxValue) ? SqlKind.Int : SqlKind.BigInt };
 			if (vals.All(v => v is long or double)) return new ColumnInfo { Kind = SqlKind.Float };
 			if (vals.All(v => v is byte[])) return new ColumnInfo { Kind = SqlKind.VarBinary, MaxLength = -1 };

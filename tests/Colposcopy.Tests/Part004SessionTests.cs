@@ -61,7 +61,7 @@ namespace Colposcopy.Tests
 			return prefix + DateTime.Now.ToString("HHmmss") + System.Threading.Interlocked.Increment(ref s_seq);
 		}
 
-		static T Field<T>(object o, string name)
+		internal static T Field<T>(object o, string name)
 		{
 			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 		}
@@ -99,7 +99,7 @@ namespace Colposcopy.Tests
 			Assert.Empty(queue);
 		}
 
-		static Action<FormLogin> Answer(int physician, string password, int assist = -1, string typed = null)
+		internal static Action<FormLogin> Answer(int physician, string password, int assist = -1, string typed = null)
 		{
 			return f =>
 			{
@@ -113,7 +113,7 @@ namespace Colposcopy.Tests
 		}
 
 		/// <summary>A Mainform on a settings file that points at the stand-in, run past the licence.</summary>
-		Mainform Start(params Action<FormLogin>[] logins)
+		internal Mainform Start(params Action<FormLogin>[] logins)
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "colpo" + Path.GetRandomFileName());
 			Directory.CreateDirectory(dir);
@@ -304,6 +304,27 @@ namespace Colposcopy.Tests
 			Call(main, "Mainform_Closing", main, new System.ComponentModel.CancelEventArgs());
 			Assert.NotNull(Sql("SELECT LogOutDate FROM PhysicianLog WHERE PhysicianLog_id = @p0", secondLog) as DateTime?);
 			main.Dispose();
+		}
+	}
+
+	/// <summary>On a fresh database the only physician is the hidden administrator.</summary>
+	[Collection("WinForms")]
+	public class Part004FreshDatabaseTests : IClassFixture<SqlServerFixture>
+	{
+		readonly Part004SessionTests session;
+
+		public Part004FreshDatabaseTests(SqlServerFixture db)
+		{
+			session = new Part004SessionTests(db);
+		}
+
+		[Fact]
+		public void Admin_logs_in_on_a_fresh_database_with_no_assistant_to_choose()
+		{
+			using (Mainform main = session.Start(Part004SessionTests.Answer(0, "admin", typed: "admin")))
+			{
+				Assert.True(Part004SessionTests.Field<bool>(main, "bAdmin"));
+			}
 		}
 	}
 }
