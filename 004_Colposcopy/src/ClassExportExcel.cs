@@ -19,13 +19,15 @@ namespace Colposcopy
             CultureInfo culInfoCurrent = Thread.CurrentThread.CurrentCulture;
             // The culture is switched to en-US for the whole export. Under a Thai culture, dates
             // would follow the Buddhist calendar when passed to Excel. The original culture is
-            // restored at the end.
+            // restored at the end, and on the early return below.
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
             //Thai Dates fix end
             ApplicationClass excelApp = new ApplicationClass();
             if (Convert.ToDouble(excelApp.Version) < 11)
             {
                 MessageBox.Show("You must use Excel 2003 or higher");
+                excelApp.Quit();
+                Thread.CurrentThread.CurrentCulture = culInfoCurrent;
                 return;
             }
             // Create new Excel workbook

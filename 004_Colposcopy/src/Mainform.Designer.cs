@@ -458,6 +458,7 @@ namespace Colposcopy
             // 
             this.mnExcel.Name = "mnExcel";
             this.mnExcel.Text = "Export to Excel";
+            this.mnExcel.Click += new System.EventHandler(this.mnExcel_Click);
             // 
             // toolStripSeparator7
             // 
