@@ -12,69 +12,18 @@ using Xunit;
 namespace Colposcopy.Tests
 {
 	/// <summary>A stand-in of its own whose Colposcopy file is where BackupDB looks: data\Colposcopy_Data.MDF
-	/// beside the executable (here the test host), so backing up copies the very file the server has attached.</summary>
-	/// Without a display (a run without xvfb-run) it starts Xvfb on a free display for the windows.
+	/// beside the executable (here the test host; the "WinForms" collection holds StartupPathLock), so backing
+	/// up copies the very file the server has attached.</summary>
 	public sealed class BackupServerFixture : SqlServerFixture
 	{
-		readonly System.Diagnostics.Process m_xvfb;
-		static string s_lock;
-
-		public BackupServerFixture() : base(Exclusive(Path.Combine(Application.StartupPath, "data", "Colposcopy_Data.MDF")))
+		public BackupServerFixture() : base(Path.Combine(Application.StartupPath, "data", "Colposcopy_Data.MDF"))
 		{
-			if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
-			{
-				return;
-			}
-			int n = 90;
-			while (File.Exists("/tmp/.X11-unix/X" + n) || File.Exists("/tmp/.X" + n + "-lock"))
-			{
-				n++;
-			}
-			m_xvfb = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("Xvfb", ":" + n + " -nolisten tcp") { UseShellExecute = false });
-			for (int i = 0; i < 100 && !File.Exists("/tmp/.X11-unix/X" + n); i++)
-			{
-				Thread.Sleep(100);
-			}
-			Environment.SetEnvironmentVariable("DISPLAY", ":" + n);
-		}
-
-		// Runs of the suite side by side on one machine share the test host's folder, so one run at a
-		// time keeps its database file there (a lock file naming the process; a dead one's is taken over).
-		static string Exclusive(string dataFile)
-		{
-			Directory.CreateDirectory(Path.GetDirectoryName(dataFile));
-			s_lock = Path.Combine(Path.GetDirectoryName(dataFile), "colposcopy-tests.lock");
-			for (DateTime end = DateTime.Now.AddMinutes(10); ; Thread.Sleep(500))
-			{
-				try
-				{
-					using (var f = new FileStream(s_lock, FileMode.CreateNew))
-					{
-						byte[] pid = System.Text.Encoding.ASCII.GetBytes(System.Diagnostics.Process.GetCurrentProcess().Id.ToString());
-						f.Write(pid, 0, pid.Length);
-					}
-					return dataFile;
-				}
-				catch (IOException) when (DateTime.Now < end)
-				{
-					try { System.Diagnostics.Process.GetProcessById(int.Parse(File.ReadAllText(s_lock))); }
-					catch (ArgumentException) { File.Delete(s_lock); }
-					catch (FormatException) { }
-					catch (IOException) { }
-				}
-			}
 		}
 
 		public override void Dispose()
 		{
 			base.Dispose();
 			File.Delete(DataFile);
-			File.Delete(s_lock);
-			if (m_xvfb != null)
-			{
-				m_xvfb.Kill();
-				m_xvfb.Dispose();
-			}
 		}
 	}
 
