@@ -15,8 +15,8 @@ namespace Colposcopy.Tests
 	// 004 reports (JOBS.md C9, C11) behind the licence on the SQL Server stand-in: the report windows opened
 	// from their button or menu, the PDF sent to storescp, the PDF saved to the history folder. The modal
 	// windows and message boxes are answered from a timer.
-	[Collection("sql")]
-	public class Part004ReportTests : IClassFixture<DicomPeersFixture>, IDisposable
+	[Collection("WinForms")]
+	public class Part004ReportTests : IClassFixture<SqlServerFixture>, IClassFixture<DicomPeersFixture>, IDisposable
 	{
 		const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 		readonly SqlServerFixture db;
