@@ -248,6 +248,7 @@ namespace Colposcopy
             // 
             this.mnuHideMwl.Name = "mnuHideMwl";
             this.mnuHideMwl.Text = "Hide MWL Pane";
+            this.mnuHideMwl.Click += new System.EventHandler(this.mnuHideMwl_Click);
             // 
             // toolStripSeparator2
             // 
@@ -419,6 +420,7 @@ namespace Colposcopy
             // 
             this.testDCMFileToolStripMenuItem.Name = "testDCMFileToolStripMenuItem";
             this.testDCMFileToolStripMenuItem.Text = "Test DCM File";
+            this.testDCMFileToolStripMenuItem.Click += new System.EventHandler(this.testDCMFileToolStripMenuItem_Click);
             // 
             // toolStripSeparator5
             // 
@@ -439,16 +441,19 @@ namespace Colposcopy
             // 
             this.mColpoStatRpt.Name = "mColpoStatRpt";
             this.mColpoStatRpt.Text = "Colposcopy Statistic Report";
+            this.mColpoStatRpt.Click += new System.EventHandler(this.mColpoStatRpt_Click);
             // 
             // mnPatVisitRpt
             // 
             this.mnPatVisitRpt.Name = "mnPatVisitRpt";
             this.mnPatVisitRpt.Text = "Patient Visit Report";
+            this.mnPatVisitRpt.Click += new System.EventHandler(this.mnPatVisitRpt_Click);
             // 
             // mnRemindRpt
             // 
             this.mnRemindRpt.Name = "mnRemindRpt";
             this.mnRemindRpt.Text = "Reminder Report";
+            this.mnRemindRpt.Click += new System.EventHandler(this.bRemindReport_Click);
             // 
             // toolStripSeparator6
             // 
@@ -611,6 +616,7 @@ namespace Colposcopy
             this.bPatientAdd.TabIndex = 0;
             this.bPatientAdd.Text = "Add Patient";
             this.bPatientAdd.UseVisualStyleBackColor = true;
+            this.bPatientAdd.Click += new System.EventHandler(this.bPatientAdd_Click);
             // 
             // bPatientEdit
             // 
@@ -620,6 +626,7 @@ namespace Colposcopy
             this.bPatientEdit.TabIndex = 1;
             this.bPatientEdit.Text = "Edit Patient";
             this.bPatientEdit.UseVisualStyleBackColor = true;
+            this.bPatientEdit.Click += new System.EventHandler(this.bPatientEdit_Click);
             // 
             // bPatientDetail
             // 
@@ -629,6 +636,7 @@ namespace Colposcopy
             this.bPatientDetail.TabIndex = 2;
             this.bPatientDetail.Text = "Patient Detail";
             this.bPatientDetail.UseVisualStyleBackColor = true;
+            this.bPatientDetail.Click += new System.EventHandler(this.bPatientDetail_Click);
             // 
             // bVisitReport
             // 
@@ -638,6 +646,7 @@ namespace Colposcopy
             this.bVisitReport.TabIndex = 3;
             this.bVisitReport.Text = "Visit Report";
             this.bVisitReport.UseVisualStyleBackColor = true;
+            this.bVisitReport.Click += new System.EventHandler(this.bVisitReport_Click);
             // 
             // splitContainer3 (tabs beside the worklist pane)
             // 
@@ -876,6 +885,7 @@ namespace Colposcopy
             this.bRemindReport.TabIndex = 5;
             this.bRemindReport.Text = "Reminder Report";
             this.bRemindReport.UseVisualStyleBackColor = true;
+            this.bRemindReport.Click += new System.EventHandler(this.bRemindReport_Click);
             // 
             // dgReminderList
             // 
@@ -1035,6 +1045,7 @@ namespace Colposcopy
             this.QueryBtn.TabIndex = 12;
             this.QueryBtn.Text = "Query";
             this.QueryBtn.UseVisualStyleBackColor = true;
+            this.QueryBtn.Click += new System.EventHandler(this.QueryBtn_Click);
             // 
             // PicWait
             // 
@@ -1120,6 +1131,7 @@ namespace Colposcopy
             this.dgvWorklist.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.FullRowSelect;
             this.dgvWorklist.Size = new System.Drawing.Size(417, 176);
             this.dgvWorklist.TabIndex = 0;
+            this.dgvWorklist.SelectionChanged += new System.EventHandler(this.dgvWorklist_SelectionChanged);
             // 
             // tMWL
             // 
