@@ -51,6 +51,8 @@ namespace Colposcopy.Tests
 			int port = FreePort();
 			Server = "127.0.0.1," + port;
 			m_process = Start("--port", port.ToString(), "--data", DataDir, "--user", Login, "--password", Password);
+			// Also when the test host ends without disposing the fixtures.
+			AppDomain.CurrentDomain.ProcessExit += (s, e) => Stop();
 			for (DateTime end = DateTime.Now.AddSeconds(60); ; Thread.Sleep(100))
 			{
 				try
@@ -65,6 +67,7 @@ namespace Colposcopy.Tests
 				{
 					if (m_process.HasExited || DateTime.Now > end)
 					{
+						Stop();
 						throw new InvalidOperationException("the stand-in did not start:\n" + Log());
 					}
 				}
@@ -85,6 +88,12 @@ namespace Colposcopy.Tests
 
 		public virtual void Dispose()
 		{
+			Stop();
+			try { Directory.Delete(DataDir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+		}
+
+		void Stop()
+		{
 			try
 			{
 				if (!m_process.HasExited)
@@ -93,9 +102,7 @@ namespace Colposcopy.Tests
 					m_process.WaitForExit(10000);
 				}
 			}
-			catch (InvalidOperationException) { }
-			m_process.Dispose();
-			try { Directory.Delete(DataDir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+			catch (Exception) { }
 		}
 
 		Process Start(params string[] args)
