@@ -471,6 +471,9 @@ namespace Colposcopy
 
         private void bLogOut_Click(object sender, EventArgs e)
         {
+            // The top-level Logout item stays clickable while the window is locked, before any
+            // database or login.
+            if (m_dbAgent == null) return;
             logOut();
             showLogin();
         }
