@@ -238,11 +238,13 @@ namespace Colposcopy
             // 
             this.menuFixSplitPanel.Name = "menuFixSplitPanel";
             this.menuFixSplitPanel.Text = "Fix Split Panel";
+            this.menuFixSplitPanel.Click += new System.EventHandler(this.menuFixSplitPanel_Click);
             // 
             // menuFixCaptureFrame
             // 
             this.menuFixCaptureFrame.Name = "menuFixCaptureFrame";
             this.menuFixCaptureFrame.Text = "Fix Capture Frame";
+            this.menuFixCaptureFrame.Click += new System.EventHandler(this.menuFixCaptureFrame_Click);
             // 
             // mnuHideMwl
             // 
@@ -303,6 +305,7 @@ namespace Colposcopy
             // 
             this.menuSaveConfigFile.Name = "menuSaveConfigFile";
             this.menuSaveConfigFile.Text = "Save Config File";
+            this.menuSaveConfigFile.Click += new System.EventHandler(this.menuSaveConfigFile_Click);
             // 
             // toolStripSeparator3
             // 
@@ -312,6 +315,7 @@ namespace Colposcopy
             // 
             this.upgradeSQLManuallyToolStripMenuItem.Name = "upgradeSQLManuallyToolStripMenuItem";
             this.upgradeSQLManuallyToolStripMenuItem.Text = "Upgrade SQL Manually";
+            this.upgradeSQLManuallyToolStripMenuItem.Click += new System.EventHandler(this.upgradeSQLManuallyToolStripMenuItem_Click);
             // 
             // fineTuneSQLSERVERToolStripMenuItem
             // 
@@ -327,21 +331,25 @@ namespace Colposcopy
             // 
             this.tempDdTunerToolStripMenuItem.Name = "tempDdTunerToolStripMenuItem";
             this.tempDdTunerToolStripMenuItem.Text = "TempDB Tuner";
+            this.tempDdTunerToolStripMenuItem.Click += new System.EventHandler(this.tempDdTunerToolStripMenuItem_Click);
             // 
             // sqlServerConfiguratorToolStripMenuItem
             // 
             this.sqlServerConfiguratorToolStripMenuItem.Name = "sqlServerConfiguratorToolStripMenuItem";
             this.sqlServerConfiguratorToolStripMenuItem.Text = "SQL Server Configurator";
+            this.sqlServerConfiguratorToolStripMenuItem.Click += new System.EventHandler(this.sqlServerConfiguratorToolStripMenuItem_Click);
             // 
             // masterDbAutoTuneToolStripMenuItem
             // 
             this.masterDbAutoTuneToolStripMenuItem.Name = "masterDbAutoTuneToolStripMenuItem";
             this.masterDbAutoTuneToolStripMenuItem.Text = "Master DB Auto Tune";
+            this.masterDbAutoTuneToolStripMenuItem.Click += new System.EventHandler(this.masterDbAutoTuneToolStripMenuItem_Click);
             // 
             // msDbAutoTuneToolStripMenuItem
             // 
             this.msDbAutoTuneToolStripMenuItem.Name = "msDbAutoTuneToolStripMenuItem";
             this.msDbAutoTuneToolStripMenuItem.Text = "MSDB Auto Tune";
+            this.msDbAutoTuneToolStripMenuItem.Click += new System.EventHandler(this.msDbAutoTuneToolStripMenuItem_Click);
             // 
             // migrationImageColumnToVariableBinMAXToolStripMenuItem
             // 
@@ -360,41 +368,49 @@ namespace Colposcopy
             // 
             this.addVariableBinaryMaxToImageTableToolStripMenuItem.Name = "addVariableBinaryMaxToImageTableToolStripMenuItem";
             this.addVariableBinaryMaxToImageTableToolStripMenuItem.Text = "Add VarBinary(MAX) to Image Table";
+            this.addVariableBinaryMaxToImageTableToolStripMenuItem.Click += new System.EventHandler(this.addVariableBinaryMaxToImageTableToolStripMenuItem_Click);
             // 
             // copyImageToVariableBinaryToolStripMenuItem
             // 
             this.copyImageToVariableBinaryToolStripMenuItem.Name = "copyImageToVariableBinaryToolStripMenuItem";
             this.copyImageToVariableBinaryToolStripMenuItem.Text = "Copy Image to VarBinary";
+            this.copyImageToVariableBinaryToolStripMenuItem.Click += new System.EventHandler(this.copyImageToVariableBinaryToolStripMenuItem_Click);
             // 
             // recheckCompletionOfCopyImageProcessToolStripMenuItem
             // 
             this.recheckCompletionOfCopyImageProcessToolStripMenuItem.Name = "recheckCompletionOfCopyImageProcessToolStripMenuItem";
             this.recheckCompletionOfCopyImageProcessToolStripMenuItem.Text = "Recheck Completion of Copy Image Process";
+            this.recheckCompletionOfCopyImageProcessToolStripMenuItem.Click += new System.EventHandler(this.recheckCompletionOfCopyImageProcessToolStripMenuItem_Click);
             // 
             // startUsingImageFromVariableBinaryToolStripMenuItem
             // 
             this.startUsingImageFromVariableBinaryToolStripMenuItem.Name = "startUsingImageFromVariableBinaryToolStripMenuItem";
             this.startUsingImageFromVariableBinaryToolStripMenuItem.Text = "Start Using Image from VarBinary";
+            this.startUsingImageFromVariableBinaryToolStripMenuItem.Click += new System.EventHandler(this.startUsingImageFromVariableBinaryToolStripMenuItem_Click);
             // 
             // dropImageColumnToolStripMenuItem
             // 
             this.dropImageColumnToolStripMenuItem.Name = "dropImageColumnToolStripMenuItem";
             this.dropImageColumnToolStripMenuItem.Text = "Drop Image Column";
+            this.dropImageColumnToolStripMenuItem.Click += new System.EventHandler(this.dropImageColumnToolStripMenuItem_Click);
             // 
             // rollbackUsingPictureFromImageOldTypeToolStripMenuItem
             // 
             this.rollbackUsingPictureFromImageOldTypeToolStripMenuItem.Name = "rollbackUsingPictureFromImageOldTypeToolStripMenuItem";
             this.rollbackUsingPictureFromImageOldTypeToolStripMenuItem.Text = "Rollback Using Picture from Image (Old Type)";
+            this.rollbackUsingPictureFromImageOldTypeToolStripMenuItem.Click += new System.EventHandler(this.rollbackUsingPictureFromImageOldTypeToolStripMenuItem_Click);
             // 
             // samplingViewOriginalVSCopyImageToolStripMenuItem
             // 
             this.samplingViewOriginalVSCopyImageToolStripMenuItem.Name = "samplingViewOriginalVSCopyImageToolStripMenuItem";
             this.samplingViewOriginalVSCopyImageToolStripMenuItem.Text = "Sampling View Original VS Copy Image";
+            this.samplingViewOriginalVSCopyImageToolStripMenuItem.Click += new System.EventHandler(this.samplingViewOriginalVSCopyImageToolStripMenuItem_Click);
             // 
             // alterCharToVarcharInSQLTableToolStripMenuItem
             // 
             this.alterCharToVarcharInSQLTableToolStripMenuItem.Name = "alterCharToVarcharInSQLTableToolStripMenuItem";
             this.alterCharToVarcharInSQLTableToolStripMenuItem.Text = "Alter Char to Varchar in SQL Table";
+            this.alterCharToVarcharInSQLTableToolStripMenuItem.Click += new System.EventHandler(this.alterCharToVarcharInSQLTableToolStripMenuItem_Click);
             // 
             // toolStripSeparator4
             // 
@@ -404,16 +420,19 @@ namespace Colposcopy
             // 
             this.viewLogFileToolStripMenuItem.Name = "viewLogFileToolStripMenuItem";
             this.viewLogFileToolStripMenuItem.Text = "View Log File";
+            this.viewLogFileToolStripMenuItem.Click += new System.EventHandler(this.viewLogFileToolStripMenuItem_Click);
             // 
             // mnuViewDcmLog
             // 
             this.mnuViewDcmLog.Name = "mnuViewDcmLog";
             this.mnuViewDcmLog.Text = "View DCM Log";
+            this.mnuViewDcmLog.Click += new System.EventHandler(this.mnuViewDcmLog_Click);
             // 
             // imagePerformaceLogToolStripMenuItem
             // 
             this.imagePerformaceLogToolStripMenuItem.Name = "imagePerformaceLogToolStripMenuItem";
             this.imagePerformaceLogToolStripMenuItem.Text = "Image Performace Log";
+            this.imagePerformaceLogToolStripMenuItem.Click += new System.EventHandler(this.imagePerformaceLogToolStripMenuItem_Click);
             // 
             // testDCMFileToolStripMenuItem
             // 
@@ -467,6 +486,7 @@ namespace Colposcopy
             // 
             this.physicianLogInHistoryToolStripMenuItem.Name = "physicianLogInHistoryToolStripMenuItem";
             this.physicianLogInHistoryToolStripMenuItem.Text = "Physician Log In History";
+            this.physicianLogInHistoryToolStripMenuItem.Click += new System.EventHandler(this.physicianLogInHistoryToolStripMenuItem_Click);
             // 
             // toolStripSeparator8
             // 

@@ -157,6 +157,7 @@ namespace Colposcopy
                 splits[i].IsSplitterFixed = fixSplit;
             }
             menuFixSplitPanel.Checked = fixSplit;
+            menuFixCaptureFrame.Checked = readConf("FixCaptureFrame", true);
             mnuHideMwl.Checked = readConf("HideMwlPane", false);
             splitContainer3.Panel2Collapsed = mnuHideMwl.Checked;
 
