@@ -269,9 +269,6 @@ namespace Colposcopy
             filterPatientList();
         }
 
-        private void showPatientDetail()
-        {
-        }
         #endregion
 
         #region reminder filter

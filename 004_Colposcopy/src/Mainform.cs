@@ -281,6 +281,8 @@ namespace Colposcopy
                 Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "NorneVan", "Logs");
             Directory.CreateDirectory(logdir);
             this.migrationLogFile = Path.Combine(logdir, "migrationLog.txt");
+            // The PACS log: what the report windows and ClassDcmPacs write about each send.
+            this.logFilePath = Path.Combine(logdir, "pacsLog.txt");
 
             // The title becomes, for example, "Colposcopy V.12.1.0(x64)DCM".
             this.Text += " V." + _swVersion;
@@ -299,6 +301,7 @@ namespace Colposcopy
             cbEnableStatus.CheckedChanged += new EventHandler(this.cbEnableStatus_CheckedChanged);
 
             tMwlSearchHn.TextChanged += new EventHandler(this.TMwlSearchHn_TextChanged);
+            rq = worklistTable();
 
             path = System.Windows.Forms.Application.StartupPath;
             // The config file sits beside the executable.
