@@ -330,7 +330,11 @@ namespace Colposcopy.Tests
 			File.WriteAllText(txt, "(0008,0005) CS [ISO_IR 192]\n(0008,0016) UI [1.2.840.10008.5.1.4.1.1.7]\n(0008,0018) UI [2.25.99]\n"
 				+ "(0008,0060) CS [OT]\n(0010,0010) PN [สมศรี^ทดสอบ]\n(0010,0020) LO [HN555]\n", new UTF8Encoding(false));
 			DicomPeersFixture.Run("dump2dcm", $"+F \"{txt}\" \"{dcm}\"");
+			// as on the program's UI thread, the awaits come back to this thread's message loop
+			SynchronizationContext previous = SynchronizationContext.Current;
+			SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
 			using (Mainform main = Start(Physician(Tag("Dcm"))))
+			try
 			{
 				foreach (string file in new[] { dcm, txt })
 				{
@@ -350,6 +354,10 @@ namespace Colposcopy.Tests
 					}
 					f.Dispose();
 				}
+			}
+			finally
+			{
+				SynchronizationContext.SetSynchronizationContext(previous);
 			}
 		}
 	}
