@@ -116,6 +116,20 @@ namespace Colposcopy.Tests
 			Assert.True(answered);
 		}
 
+		/// <summary>Keeps what is posted until the test's own thread runs it.</summary>
+		sealed class PostedHere : SynchronizationContext
+		{
+			readonly System.Collections.Concurrent.ConcurrentQueue<Action> m_posted = new System.Collections.Concurrent.ConcurrentQueue<Action>();
+
+			public override void Post(SendOrPostCallback d, object state) { m_posted.Enqueue(() => d(state)); }
+
+			public void Run()
+			{
+				Action posted;
+				while (m_posted.TryDequeue(out posted)) posted();
+			}
+		}
+
 		static void Pump(Func<bool> done)
 		{
 			for (DateTime end = DateTime.Now.AddSeconds(30); !done(); Thread.Sleep(20))
@@ -330,16 +344,18 @@ namespace Colposcopy.Tests
 			File.WriteAllText(txt, "(0008,0005) CS [ISO_IR 192]\n(0008,0016) UI [1.2.840.10008.5.1.4.1.1.7]\n(0008,0018) UI [2.25.99]\n"
 				+ "(0008,0060) CS [OT]\n(0010,0010) PN [สมศรี^ทดสอบ]\n(0010,0020) LO [HN555]\n", new UTF8Encoding(false));
 			DicomPeersFixture.Run("dump2dcm", $"+F \"{txt}\" \"{dcm}\"");
-			// as on the program's UI thread, the awaits come back to this thread's message loop
 			SynchronizationContext previous = SynchronizationContext.Current;
-			SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
 			using (Mainform main = Start(Physician(Tag("Dcm"))))
 			try
 			{
 				foreach (string file in new[] { dcm, txt })
 				{
+					// as on the program's UI thread, the awaits come back to this thread (Mono's
+					// WinForms context posts to the thread that first made one, maybe another test's)
+					var posted = new PostedHere();
+					SynchronizationContext.SetSynchronizationContext(posted);
 					var shown = (Task)Call(main, "showDicomTags", file);
-					Pump(() => shown.IsCompleted);
+					Pump(() => { posted.Run(); return shown.IsCompleted; });
 					Form f = Application.OpenForms.Cast<Form>().Last(o => o.Name == "FormDicomTags");
 					string text = f.Controls.OfType<TextBox>().Single().Text;
 					if (file == dcm)
