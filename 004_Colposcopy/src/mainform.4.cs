@@ -556,7 +556,7 @@ namespace Colposcopy
          }
          catch (Exception back)
          {
-            MessageBox.Show(String.Format("Error: could not import public key: {0}\n", back.Message));
+            MessageBox.Show("Error: could not import public key: {0}\n" + back.Message);
             return false;
          }
 
