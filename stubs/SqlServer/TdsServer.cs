@@ -279,12 +279,22 @@ namespace SqlServerStandIn
 			r.SkipAllHeaders();
 			string sql = r.Unicode(r.Remaining / 2);
 			var sink = new TokenSink(w, false, "");
+			RunEngine(w, sink, () => m_engine.ExecuteBatch(m_session, sql, sink));
+			Done(w, 0xFD, sink.HadError ? DoneError : 0, 0, 0);
+		}
+
+		/// <summary>
+		/// Runs one request on the engine: its errors go to the sink, and a change of database (USE)
+		/// is told to the client.
+		/// </summary>
+		void RunEngine(TdsWriter w, TokenSink sink, Action request)
+		{
 			string db = m_session.Database;
 			try
 			{
 				lock (m_engineLock)
 				{
-					m_engine.ExecuteBatch(m_session, sql, sink);
+					request();
 				}
 			}
 			catch (SqlErrorException e)
@@ -299,7 +309,6 @@ namespace SqlServerStandIn
 			{
 				EnvChange(w, 1, m_session.Database, db);
 			}
-			Done(w, 0xFD, sink.HadError ? DoneError : 0, 0, 0);
 		}
 
 		void DoRpc(TdsReader r, TdsWriter w)
@@ -322,8 +331,7 @@ namespace SqlServerStandIn
 				var parameters = new List<RpcParameter>();
 				var sink = new TokenSink(w, true, name);
 				int status = 0;
-				string db = m_session.Database;
-				try
+				RunEngine(w, sink, () =>
 				{
 					while (r.Remaining > 0 && r.Peek() != 0x80 && r.Peek() != 0xFF && r.Peek() != 0xFE)
 					{
@@ -332,23 +340,8 @@ namespace SqlServerStandIn
 						TdsTypes.ReadParameter(r, p);
 						parameters.Add(p);
 					}
-					lock (m_engineLock)
-					{
-						status = m_engine.ExecuteRpc(m_session, name, parameters, sink);
-					}
-				}
-				catch (SqlErrorException e)
-				{
-					sink.Error(e.Number, e.Severity, e.Message);
-				}
-				catch (Exception e)
-				{
-					sink.Error(50000, 16, e.Message);
-				}
-				if (!string.Equals(db, m_session.Database, StringComparison.Ordinal))
-				{
-					EnvChange(w, 1, m_session.Database, db);
-				}
+					status = m_engine.ExecuteRpc(m_session, name, parameters, sink);
+				});
 				// RETURNSTATUS, then a RETURNVALUE for each output parameter, then DONEPROC.
 				w.Byte(0x79); w.Int(status);
 				for (int i = 0; i < parameters.Count; i++)
