@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using LibConfigureFile;
 using Xunit;
+using static Colposcopy.Tests.WinFormsDriver;
 
 namespace Colposcopy.Tests
 {
@@ -125,17 +126,6 @@ namespace Colposcopy.Tests
 			log = Menu("upgradeSQLManuallyToolStripMenuItem");
 			Assert.DoesNotContain("Update_version", log);
 			Assert.Contains("completed: database version 12.1.0", log);
-		}
-
-		static byte[] Png(Color color)
-		{
-			using (var bmp = new Bitmap(8, 6))
-			using (var ms = new MemoryStream())
-			{
-				using (var g = Graphics.FromImage(bmp)) g.Clear(color);
-				bmp.Save(ms, ImageFormat.Png);
-				return ms.ToArray();
-			}
 		}
 
 		/// <summary>Opens the sampling viewer: each image id with its comparison line and both pictures shown.</summary>

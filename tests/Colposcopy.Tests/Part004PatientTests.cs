@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using LibConfigureFile;
 using Xunit;
+using static Colposcopy.Tests.WinFormsDriver;
 
 namespace Colposcopy.Tests
 {
@@ -22,7 +23,6 @@ namespace Colposcopy.Tests
 		readonly SqlServerFixture db;
 		readonly DicomPeersFixture peers;
 		readonly string dir = Path.Combine(Path.GetTempPath(), "colpo9" + Guid.NewGuid().ToString("N"));
-		static int s_seq;
 
 		public Part004PatientTests(SqlServerFixture db, DicomPeersFixture peers)
 		{
@@ -62,11 +62,6 @@ namespace Colposcopy.Tests
 			}
 		}
 
-		static string Tag(string prefix)
-		{
-			return prefix + DateTime.Now.ToString("HHmmss") + Interlocked.Increment(ref s_seq);
-		}
-
 		int Physician(string tag)
 		{
 			Sql("INSERT INTO Physician (Initial, FirstName, LastName, bAdmin, Login, Password, bHideList) VALUES ('Dr.', @p0, 'Test', 0, @p0, 'pw', 0)", tag);
@@ -78,21 +73,6 @@ namespace Colposcopy.Tests
 			Sql("INSERT INTO Patient (FirstName, LastName, Initial, BirthDate, Sex, HN, IdCard) VALUES (@p0, 'Kaew', 'Mrs.', '1980-01-02', 'Female', @p1, @p2)",
 				first, hn, idCard);
 			Sql("INSERT INTO PatientLog (Physician_id, Patient_id) SELECT @p0, Patient_id FROM Patient WHERE HN = @p1", physician, hn);
-		}
-
-		static T Field<T>(object o, string name)
-		{
-			return (T)typeof(Mainform).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-		}
-
-		static object Call(object o, string name, params object[] args)
-		{
-			return o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
-		}
-
-		static T Control<T>(Form f, string name) where T : Control
-		{
-			return (T)f.Controls.Find(name, true)[0];
 		}
 
 		/// <summary>Runs action while a timer answers the first visible dialog of type T.</summary>
@@ -161,9 +141,9 @@ namespace Colposcopy.Tests
 			Assert.NotEqual(IntPtr.Zero, main.Handle);
 			WithDialog<FormLogin>(() => Call(main, "AfterLicenseChecked"), f =>
 			{
-				Control<ComboBox>(f, "cbPhysician").SelectedValue = physician;
-				Control<TextBox>(f, "tPassword").Text = "pw";
-				Control<Button>(f, "bOK").PerformClick();
+				Find<ComboBox>(f, "cbPhysician").SelectedValue = physician;
+				Find<TextBox>(f, "tPassword").Text = "pw";
+				Find<Button>(f, "bOK").PerformClick();
 			});
 			Assert.Equal(physician, Field<int>(main, "physician_id"));
 			return main;
@@ -189,24 +169,24 @@ namespace Colposcopy.Tests
 				{
 					Assert.Equal("Add Patient", f.Text);
 					Assert.Equal(new System.Drawing.Size(700, 500), f.Size);
-					Assert.Equal(300, Control<SplitContainer>(f, "splitContainer1").SplitterDistance);
-					Assert.Equal("Dr. " + tag + " Test", Control<TextBox>(f, "tPhysician").Text);
-					var save = Control<Button>(f, "bSave");
-					var message = Control<Label>(f, "lMessage");
-					Control<ComboBox>(f, "cbInitial").SelectedIndex = 3;
-					Control<ComboBox>(f, "cbSex").SelectedIndex = 1;
-					Control<TextBox>(f, "tLastName").Text = "Kaew";
-					Control<TextBox>(f, "tHN").Text = tag + "H1";
+					Assert.Equal(300, Find<SplitContainer>(f, "splitContainer1").SplitterDistance);
+					Assert.Equal("Dr. " + tag + " Test", Find<TextBox>(f, "tPhysician").Text);
+					var save = Find<Button>(f, "bSave");
+					var message = Find<Label>(f, "lMessage");
+					Find<ComboBox>(f, "cbInitial").SelectedIndex = 3;
+					Find<ComboBox>(f, "cbSex").SelectedIndex = 1;
+					Find<TextBox>(f, "tLastName").Text = "Kaew";
+					Find<TextBox>(f, "tHN").Text = tag + "H1";
 					// the registered patients list follows the HN typed
-					Assert.Equal(1, ((DataView)Control<DataGridView>(f, "dgRegister").DataSource).Count);
+					Assert.Equal(1, ((DataView)Find<DataGridView>(f, "dgRegister").DataSource).Count);
 					save.PerformClick();
 					Assert.Contains("Please fill in", message.Text);
-					Control<TextBox>(f, "tFirstName").Text = "Anong" + tag;
+					Find<TextBox>(f, "tFirstName").Text = "Anong" + tag;
 					save.PerformClick();
 					Assert.Contains("belongs to another patient", message.Text);
 					Assert.True(f.Visible);
-					Control<TextBox>(f, "tHN").Text = tag + "H2";
-					Control<DateTimePicker>(f, "dtBirthDate").Value = new DateTime(1979, 5, 6);
+					Find<TextBox>(f, "tHN").Text = tag + "H2";
+					Find<DateTimePicker>(f, "dtBirthDate").Value = new DateTime(1979, 5, 6);
 					f.Size = new System.Drawing.Size(800, 600);
 					save.PerformClick();
 				});
@@ -236,15 +216,15 @@ namespace Colposcopy.Tests
 				WithDialog<FormAddPatient>(() => Call(main, "bPatientEdit_Click", null, EventArgs.Empty), f =>
 				{
 					Assert.Equal("Edit Patient", f.Text);
-					Assert.Equal("Busaba" + tag, Control<TextBox>(f, "tFirstName").Text);
-					Assert.Equal("Female", Control<ComboBox>(f, "cbSex").Text);
-					Assert.Equal(new DateTime(1980, 1, 2), Control<DateTimePicker>(f, "dtBirthDate").Value.Date);
-					Control<TextBox>(f, "tLastName").Text = "Changed";
-					Control<TextBox>(f, "tIdCard").Text = tag + "I2";
-					Control<Button>(f, "bSave").PerformClick();
-					Assert.Contains("ID card " + tag + "I2 belongs to another patient", Control<Label>(f, "lMessage").Text);
-					Control<TextBox>(f, "tIdCard").Text = tag + "I3";
-					Control<Button>(f, "bSave").PerformClick();
+					Assert.Equal("Busaba" + tag, Find<TextBox>(f, "tFirstName").Text);
+					Assert.Equal("Female", Find<ComboBox>(f, "cbSex").Text);
+					Assert.Equal(new DateTime(1980, 1, 2), Find<DateTimePicker>(f, "dtBirthDate").Value.Date);
+					Find<TextBox>(f, "tLastName").Text = "Changed";
+					Find<TextBox>(f, "tIdCard").Text = tag + "I2";
+					Find<Button>(f, "bSave").PerformClick();
+					Assert.Contains("ID card " + tag + "I2 belongs to another patient", Find<Label>(f, "lMessage").Text);
+					Find<TextBox>(f, "tIdCard").Text = tag + "I3";
+					Find<Button>(f, "bSave").PerformClick();
 				});
 				Assert.Equal(tag + "I3", Sql("SELECT IdCard FROM Patient WHERE HN = @p0", tag + "H1").ToString().Trim());
 				DataView view = Field<DataView>(main, "dvPatient");
@@ -324,13 +304,13 @@ namespace Colposcopy.Tests
 
 				WithDialog<FormAddPatient>(() => Call(main, "bNewPatientFromMwl_Click", null, EventArgs.Empty), f =>
 				{
-					Assert.Equal("นาง", Control<ComboBox>(f, "cbInitial").Text);
-					Assert.Equal("มาลี", Control<TextBox>(f, "tFirstName").Text);
-					Assert.Equal("สุขใจ", Control<TextBox>(f, "tLastName").Text);
-					Assert.Equal("HN000789", Control<TextBox>(f, "tHN").Text);
-					Assert.Equal(new DateTime(1990, 7, 20), Control<DateTimePicker>(f, "dtBirthDate").Value.Date);
-					Control<ComboBox>(f, "cbSex").SelectedIndex = 0;
-					Control<Button>(f, "bSave").PerformClick();
+					Assert.Equal("นาง", Find<ComboBox>(f, "cbInitial").Text);
+					Assert.Equal("มาลี", Find<TextBox>(f, "tFirstName").Text);
+					Assert.Equal("สุขใจ", Find<TextBox>(f, "tLastName").Text);
+					Assert.Equal("HN000789", Find<TextBox>(f, "tHN").Text);
+					Assert.Equal(new DateTime(1990, 7, 20), Find<DateTimePicker>(f, "dtBirthDate").Value.Date);
+					Find<ComboBox>(f, "cbSex").SelectedIndex = 0;
+					Find<Button>(f, "bSave").PerformClick();
 				});
 				Assert.Equal("มาลี", Field<DataView>(main, "dvPatient").Cast<DataRowView>().Single()["FirstName"].ToString().Trim());
 				Assert.Equal("1990-07-20", Convert.ToDateTime(Sql("SELECT BirthDate FROM Patient WHERE HN = 'HN000789'")).ToString("yyyy-MM-dd"));

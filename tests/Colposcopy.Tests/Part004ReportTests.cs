@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using CrystalDecisions.CrystalReports.Engine;
 using LibConfigureFile;
 using Xunit;
+using static Colposcopy.Tests.WinFormsDriver;
 
 namespace Colposcopy.Tests
 {
@@ -18,11 +19,9 @@ namespace Colposcopy.Tests
 	[Collection("WinForms")]
 	public class Part004ReportTests : IClassFixture<SqlServerFixture>, IClassFixture<DicomPeersFixture>, IDisposable
 	{
-		const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 		readonly SqlServerFixture db;
 		readonly DicomPeersFixture peers;
 		readonly string dir = Path.Combine(Path.GetTempPath(), "colporpt" + Path.GetRandomFileName());
-		static int s_seq;
 
 		public Part004ReportTests(SqlServerFixture db, DicomPeersFixture peers)
 		{
@@ -64,28 +63,6 @@ namespace Colposcopy.Tests
 			return Convert.ToInt32(Sql("SELECT MAX(PatientLogDetail_id) FROM PatientLogDetail WHERE PatientLog_id = @p0", log));
 		}
 
-		static string Tag(string prefix)
-		{
-			return prefix + DateTime.Now.ToString("HHmmss") + System.Threading.Interlocked.Increment(ref s_seq);
-		}
-
-		static T Field<T>(object o, string name)
-		{
-			return (T)o.GetType().GetField(name, Any).GetValue(o);
-		}
-
-		static void Set(object o, string name, object value)
-		{
-			o.GetType().GetField(name, Any).SetValue(o, value);
-		}
-
-		/// <summary>Fires the control's or menu item's Click, as a user's click does.</summary>
-		static void Click(object item)
-		{
-			Type t = item is ToolStripItem ? typeof(ToolStripItem) : typeof(Control);
-			t.GetMethod("OnClick", Any).Invoke(item, new object[] { EventArgs.Empty });
-		}
-
 		void Send(Form f)
 		{
 			Set(f, "dicomFolder", Path.Combine(dir, "dicom"));
@@ -97,13 +74,6 @@ namespace Colposcopy.Tests
 			Click(f.MainMenuStrip.Items[name]);
 		}
 
-		/// <summary>The message of a message box (Mono's MessageBoxForm) or the title of a window.</summary>
-		static string Text(Form f)
-		{
-			FieldInfo text = f.GetType().GetField("msgbox_text", Any);
-			return text != null ? (string)text.GetValue(f) : f.Text;
-		}
-
 		/// <summary>The rows of the first table the report window's viewer shows.</summary>
 		static DataTable Shown(Form f)
 		{
@@ -111,46 +81,9 @@ namespace Colposcopy.Tests
 			return (DataTable)((DataGridView)tabs.TabPages[0].Controls[0]).DataSource;
 		}
 
-		static (string, Action<Form>) Box(DialogResult answer, List<string> seen)
-		{
-			return ("MessageBoxForm", f => { seen.Add(Text(f)); f.DialogResult = answer; });
-		}
-
 		static (string, Action<Form>) Report(Action<Form> act)
 		{
 			return ("ReportForm", act);
-		}
-
-		/// <summary>
-		/// Runs action while a timer takes the steps in turn, each on the top visible window once that is of
-		/// the step's kind. A failed step or a hang (60 s) closes the windows and fails the test.
-		/// </summary>
-		static void Drive(Action action, params (string kind, Action<Form> act)[] steps)
-		{
-			var queue = new Queue<(string kind, Action<Form> act)>(steps);
-			Exception failed = null;
-			DateTime end = DateTime.Now.AddSeconds(60);
-			var timer = new Timer { Interval = 100 };
-			timer.Tick += (s, e) =>
-			{
-				Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
-				if (top == null) return;
-				if (failed != null || DateTime.Now > end)
-				{
-					failed = failed ?? new TimeoutException("waiting for " + (queue.Count > 0 ? queue.Peek().kind : "the window to close"));
-					top.DialogResult = DialogResult.Cancel;
-					return;
-				}
-				if (queue.Count == 0 || top.GetType().Name != queue.Peek().kind) return;
-				var step = queue.Dequeue();
-				// posted, so a step that opens a modal window does not hold the timer
-				top.BeginInvoke((Action)(() => { try { step.act(top); } catch (Exception ex) { failed = ex; } }));
-			};
-			timer.Start();
-			try { action(); }
-			finally { timer.Dispose(); }
-			if (failed != null) throw failed;
-			Assert.Empty(queue);
 		}
 
 		/// <summary>A Mainform past the licence, logged in as the physician, with the PACS and folders of this test.</summary>

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using LibConfigureFile;
 using Xunit;
+using static Colposcopy.Tests.WinFormsDriver;
 
 namespace Colposcopy.Tests
 {
@@ -18,7 +19,6 @@ namespace Colposcopy.Tests
 	public class Part004SessionTests : IClassFixture<SqlServerFixture>
 	{
 		readonly SqlServerFixture db;
-		static int s_seq;
 
 		public Part004SessionTests(SqlServerFixture db)
 		{
@@ -56,26 +56,6 @@ namespace Colposcopy.Tests
 			return Convert.ToInt32(Sql("SELECT l.PatientLog_id FROM PatientLog l JOIN Patient p ON p.Patient_id = l.Patient_id WHERE p.HN = @p0", hn));
 		}
 
-		static string Tag(string prefix)
-		{
-			return prefix + DateTime.Now.ToString("HHmmss") + System.Threading.Interlocked.Increment(ref s_seq);
-		}
-
-		internal static T Field<T>(object o, string name)
-		{
-			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-		}
-
-		static void Call(object o, string name, params object[] args)
-		{
-			o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
-		}
-
-		static T Control<T>(Form f, string name) where T : Control
-		{
-			return (T)f.Controls.Find(name, true)[0];
-		}
-
 		/// <summary>
 		/// Runs action while a timer answers each FormLogin that opens with the next of logins; the
 		/// login form must be answered before action returns.
@@ -103,12 +83,12 @@ namespace Colposcopy.Tests
 		{
 			return f =>
 			{
-				var combo = Control<ComboBox>(f, "cbPhysician");
+				var combo = Find<ComboBox>(f, "cbPhysician");
 				if (typed != null) { combo.SelectedIndex = -1; combo.Text = typed; }
 				else combo.SelectedValue = physician;
-				Control<ComboBox>(f, "cbAssist").SelectedValue = assist;
-				Control<TextBox>(f, "tPassword").Text = password;
-				Control<Button>(f, "bOK").PerformClick();
+				Find<ComboBox>(f, "cbAssist").SelectedValue = assist;
+				Find<TextBox>(f, "tPassword").Text = password;
+				Find<Button>(f, "bOK").PerformClick();
 			};
 		}
 
@@ -135,7 +115,7 @@ namespace Colposcopy.Tests
 			int assist = Physician(tag + "a", "x");
 			string message = null;
 			using (Mainform main = Start(
-				f => { Answer(doc, "wrong")(f); message = Control<Label>(f, "lMessage").Text; Assert.True(f.Visible); },
+				f => { Answer(doc, "wrong")(f); message = Find<Label>(f, "lMessage").Text; Assert.True(f.Visible); },
 				Answer(doc, "pw1", assist)))
 			{
 				Assert.Contains("Wrong login or password", message);
@@ -169,9 +149,9 @@ namespace Colposcopy.Tests
 					{
 						if (f is FormEditSql)
 						{
-							shownServer = Control<TextBox>(f, "tServer").Text;
-							Control<TextBox>(f, "tSqlServiceName").Text = "MSSQL$TEST";
-							Control<Button>(f, "bOK").PerformClick();
+							shownServer = Find<TextBox>(f, "tServer").Text;
+							Find<TextBox>(f, "tSqlServiceName").Text = "MSSQL$TEST";
+							Find<Button>(f, "bOK").PerformClick();
 						}
 						else if (f.GetType().Name.Contains("MessageBox"))
 						{
@@ -323,7 +303,7 @@ namespace Colposcopy.Tests
 		{
 			using (Mainform main = session.Start(Part004SessionTests.Answer(0, "admin", typed: "admin")))
 			{
-				Assert.True(Part004SessionTests.Field<bool>(main, "bAdmin"));
+				Assert.True(Field<bool>(main, "bAdmin"));
 			}
 		}
 	}
