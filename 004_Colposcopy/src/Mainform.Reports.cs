@@ -30,6 +30,8 @@ namespace Colposcopy
         /// </summary>
         private void mnPatVisitRpt_Click(object sender, EventArgs e)
         {
+            // The Report menu stays clickable on the locked window, before any database.
+            if (m_dbAgent == null) return;
             ReportDocument rpt = new rptVisitStatisticInAcc();
             rpt.SetDataSource(m_dbAgent.Get_VisitStatisticReportByPhysician(physician_id));
             newReportForm(null).showReport(rpt, this, 0);
@@ -41,6 +43,8 @@ namespace Colposcopy
         /// </summary>
         private void bRemindReport_Click(object sender, EventArgs e)
         {
+            // The Report menu stays clickable on the locked window, before any database.
+            if (m_dbAgent == null) return;
             int status_id = 0;
             if (cbEnableStatus.Checked && cbSearchStatus.SelectedValue != null) {
                 status_id = Convert.ToInt32(cbSearchStatus.SelectedValue);
@@ -56,6 +60,8 @@ namespace Colposcopy
         /// </summary>
         private void mColpoStatRpt_Click(object sender, EventArgs e)
         {
+            // The Report menu stays clickable on the locked window, before any database.
+            if (m_dbAgent == null) return;
             string min = m_dbAgent.Get_minDateVisit();
             if (min == "") {
                 MessageBox.Show("ยังไม่มีการตรวจ\nThere is no visit yet.");

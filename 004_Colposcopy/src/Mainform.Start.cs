@@ -264,6 +264,8 @@ namespace Colposcopy
                 m_dbAgent.Get_PatientLog(physicianId, ref dsPatient);
                 table = "Patient_log";
             }
+            // The grid is handed its source again, so it builds the columns of the new table.
+            dgPatientList.DataSource = null;
             dvPatient.Table = dsPatient.Tables[table];
             tTotalAcc.Text = dvPatient.Table.Rows.Count.ToString();
             filterPatientList();

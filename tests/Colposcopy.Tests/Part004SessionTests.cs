@@ -210,6 +210,16 @@ namespace Colposcopy.Tests
 				view = Field<DataView>(main, "dvPatient");
 				Assert.Single(view);
 				Assert.Equal("Other" + tag, view[0]["FirstName"].ToString().Trim());
+				// the grid shows the columns of the table it now holds, and paints them
+				var grid = Field<DataGridView>(main, "dgPatientList");
+				Assert.Equal(view.Table.Columns.Count, grid.Columns.Count);
+				Assert.Equal(Sql("SELECT COUNT(*) FROM Patient").ToString(), Field<TextBox>(main, "tTotalAcc").Text);
+				grid.DrawToBitmap(new System.Drawing.Bitmap(grid.Width, grid.Height), grid.ClientRectangle);
+				Field<CheckBox>(main, "cbSearchPatList").Checked = false;
+				Field<TextBox>(main, "tSearchId").Text = "";
+				Assert.Equal(3, Field<DataView>(main, "dvPatient").Count);
+				Assert.Equal("3", Field<TextBox>(main, "tTotalAcc").Text);
+				Assert.Equal(Field<DataView>(main, "dvPatient").Table.Columns.Count, grid.Columns.Count);
 			}
 		}
 

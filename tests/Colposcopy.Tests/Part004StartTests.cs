@@ -88,6 +88,7 @@ namespace Colposcopy.Tests
 					Assert.False(Get<Button>(form, "bPatientAdd").Enabled);
 					Assert.False(Get<ToolStripMenuItem>(form, "menuSQL").Enabled);
 					Assert.True(Get<ToolStripMenuItem>(form, "mnuReport").Enabled);
+					foreach (string item in new[] { "mColpoStatRpt", "mnPatVisitRpt", "mnRemindRpt" }) Get<ToolStripMenuItem>(form, item).PerformClick();
 					form.Close();
 				}
 			});
