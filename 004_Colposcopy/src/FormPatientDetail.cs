@@ -80,6 +80,10 @@ namespace Colposcopy
 		public string Physician { get; set; }
 		public int InstallUnit_id { get; set; }
 		public int PhysicianAssist_id { get; set; }
+		/// <summary>The physician's log-in (Add_PhysicianLog) that the actions here are logged to.</summary>
+		public int PhysicianLog_id { get; set; }
+		/// <summary>The Image Performance Log, where each load of a visit's images is timed.</summary>
+		public string PerfLogFile { get; set; }
 
 		/// <param name="patient">the patient's row of the patient list (Patient_id, names, HN, BirthDate)</param>
 		/// <param name="patientLog_id">the patient's place in the physician's account; new visits go to it</param>
@@ -377,6 +381,18 @@ namespace Colposcopy
 				assessCombos[i].DataSource = t;
 			}
 			loadVisits(0);
+			logAction(0, Visit);
+		}
+
+		/// <summary>
+		/// One action of the physician's log-in history (Add_PhysicianLogDetail, statuses of
+		/// LogStatus): 0 read the patient's record, 1 add a visit, 2 edit a visit; with the
+		/// visit's date and the time of the action.
+		/// </summary>
+		private void logAction(byte logStatus, DataRow visit)
+		{
+			string visitDate = visit == null || visit["VisitDateTime"] == DBNull.Value ? "" : Convert.ToDateTime(visit["VisitDateTime"]).ToString("dd/MM/yyyy HH:mm");
+			m_dbAgent.Add_PhysicianLogDetail(PhysicianLog_id, m_patient_id, logStatus, visitDate, DateTime.Now.ToString("HH:mm:ss"));
 		}
 
 		/// <summary>
@@ -450,6 +466,7 @@ namespace Colposcopy
 
 		private void showImages(int visit_id)
 		{
+			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
 			dsImage = m_dbAgent.Get_Image(visit_id);
 			listViewImage.Items.Clear();
 			imageList1.Images.Clear();
@@ -460,6 +477,9 @@ namespace Colposcopy
 					imageList1.Images.Add(img);
 				listViewImage.Items.Add(new ListViewItem(r["Caption"].ToString().Trim(), img != null ? imageList1.Images.Count - 1 : -1));
 			}
+			watch.Stop();
+			ClassLogManager.WritePerformance(PerfLogFile, m_dbAgent.Get_version().Trim(),
+				"Load " + dsImage.Tables["ImageList"].Rows.Count + " image(s) of visit " + visit_id, watch.ElapsedMilliseconds);
 		}
 
 		private void showClips(int visit_id)
@@ -521,6 +541,7 @@ namespace Colposcopy
 				MessageBox.Show("กรุณาเพิ่มการตรวจ\nPlease add a visit first.");
 				return;
 			}
+			byte logStatus = v.RowState == DataRowState.Added ? (byte)1 : (byte)2;
 			v["VisitDateTime"] = dtVisit.Value;
 			for (int i = 0; i < visitFields.Length; i++)
 				v[visitFields[i]] = visitControls[i].Text;
@@ -545,6 +566,7 @@ namespace Colposcopy
 				MessageBox.Show("บันทึกไม่สำเร็จ\nSave failed: " + k.Message);
 				return;
 			}
+			logAction(logStatus, v);
 			loadVisits(id);
 		}
 
@@ -698,7 +720,8 @@ namespace Colposcopy
 		}
 
 		/// <summary>
-		/// The chosen visit's record, assessment and images, as the visit reports take them.
+		/// The chosen visit's record, assessment and images, and the patient's row (Get_Patient),
+		/// as the visit reports take them.
 		/// </summary>
 		private DataSet VisitReportData()
 		{
@@ -708,6 +731,7 @@ namespace Colposcopy
 			ds.Tables.Add(v);
 			ds.Tables.Add(dsAssess.Tables["ColpoAssessment"].Copy());
 			ds.Tables.Add(dsImage.Tables["ImageList"].Copy());
+			ds.Tables.Add(m_dbAgent.Get_Patient(m_patient_id).Copy());
 			return ds;
 		}
 

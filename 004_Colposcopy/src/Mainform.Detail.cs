@@ -57,6 +57,8 @@ namespace Colposcopy
                 form.Physician = tPhyName.Text;
                 form.InstallUnit_id = installUnit_id;
                 form.PhysicianAssist_id = assistPhysician_id;
+                form.PhysicianLog_id = physicianLog_id;
+                form.PerfLogFile = perfLogFile;
 
                 // Stored as "X,Y", for example "384,7"; a place off every screen is not taken.
                 Size size = new Size(readConf("DetailWidth", 1529), readConf("DetailHeight", 956));

@@ -101,6 +101,7 @@ namespace Colposcopy.Tests
 			Set(main, "m_capture", Path.Combine(dir, "capture"));
 			Set(main, "m_videoFilter", ".avi");
 			Set(main, "dicomFolder", Path.Combine(dir, "dicom"));
+			Set(main, "migrationLogFile", Path.Combine(dir, "migrationLog.txt"));
 			return main;
 		}
 
@@ -145,6 +146,7 @@ namespace Colposcopy.Tests
 						Assert.Equal(1, Find<ListBox>(f, "listVisit").Items.Count);
 						Assert.Equal("Abnormal pap " + tag, Find<ComboBox>(f, "tReasonForVisit").Text);
 						Assert.Equal(anatomy.Items.Count > 1 ? 1 : -1, anatomy.SelectedIndex);
+						Click(Find<Button>(f, "bSaveVisit"));
 						Find<SplitContainer>(f, "splitContainer2").SplitterDistance = 560;
 						f.Location = new Point(20, 30);
 						Click(Find<Button>(f, "bAddImage"));
@@ -169,6 +171,12 @@ namespace Colposcopy.Tests
 			Assert.Equal("Abnormal pap " + tag, Sql("SELECT ReasonForVisit FROM PatientLogDetail WHERE PatientLogDetail_id = @p0", visit).ToString().Trim());
 			Assert.Equal("lesion at 12", Sql("SELECT Note FROM ColpoAssessment WHERE PatientLogDetail_id = @p0", visit).ToString().Trim());
 			Assert.Equal(File.ReadAllBytes(picture), (byte[])Sql("SELECT Picture FROM ImageList WHERE PatientLogDetail_id = @p0", visit));
+			// the physician's log-in history: the record read, the visit added, then edited
+			var history = db.Agent().Get_PhysicianLogDetail(doc).Tables[0].Rows.Cast<DataRow>().OrderBy(r => Convert.ToInt32(r["PhysicianLogDetail_id"]));
+			Assert.Equal(new[] { "Read Patient Record", "Add New Visit Date", "Edit Previous Visit Date" }, history.Select(r => r["Description"].ToString().Trim()));
+			Assert.All(history, r => Assert.Equal(tag, r["HN"].ToString()));
+			// the Image Performance Log times each load of the visit's images
+			Assert.Matches(@"DBVersion=[\d.]+, Operation=Load 1 image\(s\) of visit " + visit + @", TimeLap=\d+ms", File.ReadAllText(Path.Combine(dir, "imagePerformanceLog.txt")));
 			var conf = new ClassConfigureFile(Conf);
 			Assert.Equal("560", conf.read("/colposcopy/config/DetailSplit2"));
 			Assert.Equal("20,30", conf.read("/colposcopy/config/FormPatientDatailLocation"));
@@ -269,6 +277,7 @@ namespace Colposcopy.Tests
 					{
 						Assert.Equal("imp", Shown(f, "PatientLogDetail").Rows.Cast<DataRow>().Single()["Impression"].ToString().Trim());
 						Assert.Equal(2, Shown(f, "ImageList").Rows.Count);
+						Assert.Equal(tag, Shown(f, "Patient").Rows.Cast<DataRow>().Single()["HN"].ToString().Trim());
 						f.Close();
 					}),
 					Step("FormPatientDetail", f => Click(Find<Button>(f, "bRptProcedureNotesEdit"))),
