@@ -149,8 +149,9 @@ namespace SqlServerStandIn
 			}
 			if ((status & 0x18) != 0)
 			{
-				// RESETCONNECTION / RESETCONNECTIONSKIPTRAN: a pooled connection starts afresh.
-				m_session.Database = m_loginDatabase;
+				// RESETCONNECTION / RESETCONNECTIONSKIPTRAN: a pooled connection starts afresh, with
+				// the login's database and a new session's SET options (the date format among them).
+				m_session = new Session { Database = m_loginDatabase, User = m_session.User };
 				m_transaction = 0;
 			}
 			var w = new TdsWriter();

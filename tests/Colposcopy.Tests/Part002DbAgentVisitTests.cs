@@ -93,6 +93,19 @@ namespace Colposcopy.Tests
 		}
 
 		[Fact]
+		public void D4_month_range_on_the_pooled_connection_after_add_new_patient_sets_dmy()
+		{
+			// a database of its own, so its connection string has a pool of one connection
+			CDbAgent db = Fresh();
+			string u = U();
+			int[] p = NewPatient(db, "N" + u);
+			int v = AddVisit(db, p[0], p[1], new DateTime(2026, 11, 20), "Pool " + u);
+			Assert.Equal(1, db.Add_NewPatient("Q" + u, "Pool", "Mrs.", "Female", "25/12/1980", "Q" + u, ""));
+			DataTable range = db.Get_PatientLogDetail("11", "2026", "12", "2026").Tables[0];
+			Assert.Contains(range.Rows.Cast<DataRow>(), x => Convert.ToInt32(x["PatientLogDetail_id"]) == v);
+		}
+
+		[Fact]
 		public void D5_assessment_images_and_clips_of_a_visit()
 		{
 			CDbAgent db = Db();
