@@ -372,14 +372,18 @@ CROSS JOIN
             bool hasRenamed = HasOldImageColumns();
 
             DataTable dt;
-            // The pre-switch query is chosen only when Picture is not yet varbinary and no *_Old
-            // column exists. Any other state reads Picture_Old and Picture directly.
+            // The pre-switch query is chosen when Picture is not yet varbinary and no *_Old
+            // column exists, the post-switch one while a *_Old column exists. Once Picture is
+            // varbinary and the old columns are dropped there is no original left, so no sample.
             if (IsUsingVarBinary ==false && hasRenamed == false)
             {
                 dt = GetDataTable(tsql_afterRename);//กำลียงใช้ Picture อันเก่า อยู่
             }
-            else { 
+            else if (hasRenamed) { 
                 dt = GetDataTable(tsql_beforeRename);
+            }
+            else {
+                dt = new DataTable();
             }
 
 
@@ -528,8 +532,8 @@ FROM  dbo.Margin RIGHT OUTER JOIN
         {
             IDbCommand cmd_r = m_dbEngine.CreateCommandTxt
 (@"
-	update ColpoAssessment set ColpoAssessment.bEntireLesionSeen = j.bEntireLesionSeen, 
-ColpoAssessment.bEntireSquamo = j.bEntireSquamo 
+	update ca set ca.bEntireLesionSeen = j.bEntireLesionSeen, 
+ca.bEntireSquamo = j.bEntireSquamo 
 from ColpoAssessment ca inner join PatientLogDetail j 
 on ca.PatientLogDetail_id=j.PatientLogDetail_id"
 			);

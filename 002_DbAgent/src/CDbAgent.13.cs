@@ -306,16 +306,15 @@ select PhysicianLogDetail_id,PhysicianLog_id, LogInDate,LogOutDate,ISNULL(m.Desc
         }
 
         /// <summary>
-        /// This counts rows in InitialPatient, but it writes to Initial. The three defaults go into
-        /// Initial only when InitialPatient is empty. On any error, the full exception text is
-        /// returned instead of the success message.
+        /// The three defaults go into Initial only when Initial is empty. On any error, the full
+        /// exception text is returned instead of the success message.
         /// </summary>
         public string AddDefaultInitial()
         {
             try
             {
                 System.Data.IDbCommand dbQueryCommand = m_dbEngine.CreateCommandTxt(@"
-SELECT COUNT(*) FROM InitialPatient;
+SELECT COUNT(*) FROM Initial;
 ");
 
                 int rowCount = Convert.ToInt32(m_dbEngine.ExecuteScalar(dbQueryCommand));

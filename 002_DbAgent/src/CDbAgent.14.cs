@@ -80,7 +80,7 @@ namespace DbAgent
         {
             IDbCommand cmd = m_dbEngine.CreateCommandTxt("select  Physician_id," +
                                         " CONCAT(TRIM(Initial),' ',TRIM(FirstName),' ',TRIM(LastName)) as Physician,"+
-                                        "TRIM(Login) as Login,TRIM(Password) as Password"+
+                                        "TRIM(Login) as Login"+
                                         " from Physician where bHideList=0 or bHideList is null");
             return m_dbEngine.Fill(null,"Physician",cmd);
         }
@@ -88,7 +88,7 @@ namespace DbAgent
         {
             IDbCommand cmd = m_dbEngine.CreateCommandTxt("select  Physician_id," +
                                                         " CONCAT(TRIM(Initial),' ',TRIM(FirstName),' ',TRIM(LastName)) as Physician,"+
-                                                        "TRIM(Login) as Login,TRIM(Password) as Password"+
+                                                        "TRIM(Login) as Login"+
                                                         " from Physician where bHideList=0 or bHideList is null");
             return m_dbEngine.Fill(null,"PhysicianAssistant",cmd);
         }

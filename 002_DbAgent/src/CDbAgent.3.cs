@@ -492,14 +492,15 @@ namespace DbAgent
             Param.SourceColumn = "ImageList_id";
             icDelete.Parameters.Add(Param);
             Param = null;
-            // Errors from the save are caught and dropped. The return value then depends only on
-            // what the output parameter holds.
+            // A failed save returns 0, even when an earlier row of this call was inserted and set
+            // the output parameter.
             try
             {
                 m_dbEngine.Update(ds, "ImageList", icAdd, icUpdate, icDelete);
             }
             catch (Exception)
             {
+                return 0;
             }
             // A non-null value means Add_Image ran and set the id. Otherwise the method returns 0.
             if (((IDataParameter)icAdd.Parameters["@ImageList_id"]).Value != null)

@@ -78,16 +78,9 @@ namespace DbAgent
             cmdParam.SourceColumn = "Status_id";
             del_cmd.Parameters.Add(cmdParam);
 
-            // Any failure, including a constraint violation, is turned into 0, which callers
-            // cannot tell apart from a DataSet with no changed rows. The other Update_ methods let
-            // the exception propagate instead.
-            try
-            {
-                return m_dbEngine.Update(ds, "Status", add_cmd, update_cmd, del_cmd);
-            }
-            catch {
-                return 0;
-            }
+            // A failure, such as a constraint violation, reaches the caller as an exception, as
+            // in the other Update_ methods, so 0 means only that no row had changed.
+            return m_dbEngine.Update(ds, "Status", add_cmd, update_cmd, del_cmd);
         }
 
         /// <summary>

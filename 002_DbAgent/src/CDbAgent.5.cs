@@ -437,8 +437,9 @@ ORDER BY dbo.Patient.Initial, dbo.Patient.FirstName, dbo.Patient.LastName");
 
 		public string Add_HN_AddNewPatientAccount()
 		{
-			// Both inserts run inside one transaction, so the patient and its PatientLog link are
-			// meant to be created together. @@Identity returns the last identity value in the
+			// Both inserts run inside one transaction, and XACT_ABORT rolls it back when either
+			// fails, so the patient and its PatientLog link are created together or not at all.
+			// @@Identity returns the last identity value in the
 			// session, so an insert made by a trigger on Patient would change the value returned
 			// in @Patient_id.
 			IDbCommand  	dbCmd = m_dbEngine.CreateCommandTxt(@"
@@ -455,6 +456,7 @@ ORDER BY dbo.Patient.Initial, dbo.Patient.FirstName, dbo.Patient.LastName");
 		@Patient_id int output
 	)
 AS
+	SET XACT_ABORT ON
 	BEGIN TRANSACTION
 	INSERT INTO Patient
 	(
@@ -554,11 +556,10 @@ AS
 		public string Get_version()
 		{
 			// With no ORDER BY, TOP 1 returns an arbitrary row if InstallOrganize holds more than
-			// one. If the table is empty, ExecuteScalar gives null and ToString throws. A NULL
-			// version gives DBNull, which turns into the empty string.
+			// one. An empty table (null) and a NULL version (DBNull) both give the empty string.
 			IDbCommand dbcmd =m_dbEngine.CreateCommandTxt("select top 1 version from installOrganize");
 
-			return m_dbEngine.ExecuteScalar(dbcmd).ToString();
+			return Convert.ToString(m_dbEngine.ExecuteScalar(dbcmd));
 		}
 
 		public int Update_version( string ver  )
@@ -653,7 +654,8 @@ BEGIN
     SET @sql = 
         'ALTER TABLE ' + @fullTable +
         ' ALTER COLUMN ' + QUOTENAME(@column) +
-        ' NVARCHAR(' + CAST(@len AS VARCHAR(10)) + ');';
+        ' NVARCHAR(' + CAST(@len AS VARCHAR(10)) + ')' +
+        CASE WHEN COLUMNPROPERTY(OBJECT_ID(@fullTable), @column, 'AllowsNull') = 0 THEN ' NOT NULL' ELSE '' END + ';';
 
     PRINT @sql;
     EXEC(@sql);
@@ -912,7 +914,9 @@ PRINT '*** FULL CHAR → NVARCHAR MIGRATION COMPLETED SUCCESSFULLY ***';
 					// The step order inside the script matters. Each key or unique constraint is
 					// dropped before its column is altered, because SQL Server refuses to alter a
 					// column that a constraint depends on. The constraint is then recreated under
-					// the new name.
+					// the new name. The batch rewrites every row of each table, so it runs without
+					// the 30-second default command timeout.
+					cmd.CommandTimeout = 0;
 					cmd.ExecuteNonQuery();
 				}
 				catch (Exception ex)

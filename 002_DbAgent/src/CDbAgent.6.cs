@@ -75,7 +75,8 @@ BEGIN
     SET @sql = 
         'ALTER TABLE ' + QUOTENAME(@table) +
         ' ALTER COLUMN ' + QUOTENAME(@column) +
-        ' NVARCHAR(' + CAST(@len AS VARCHAR(10)) + ');';
+        ' NVARCHAR(' + CAST(@len AS VARCHAR(10)) + ')' +
+        CASE WHEN COLUMNPROPERTY(OBJECT_ID(@table), @column, 'AllowsNull') = 0 THEN ' NOT NULL' ELSE '' END + ';';
 
     PRINT @sql;
     EXEC(@sql);
@@ -102,6 +103,8 @@ PRINT 'Completed CHAR to NVARCHAR migration with AutoTrim.';
                 // keeps whatever was printed before.
                 try
                 {
+                    // Every row of each table is rewritten, so no command timeout applies.
+                    cmd.CommandTimeout = 0;
                     cmd.ExecuteNonQuery();
                 }
                 catch (Exception ex)

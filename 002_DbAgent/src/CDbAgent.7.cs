@@ -92,8 +92,8 @@ ORDER BY dbo.Patient.Initial, dbo.Patient.FirstName, dbo.Patient.LastName");
 		public string Add_IdCard_AddNewPatientAccount()
 		{
 
-			// The patient insert and the log insert share one transaction, so a new patient is
-			// committed together with its PatientLog row.
+			// The patient insert and the log insert share one transaction, and XACT_ABORT rolls it
+			// back when either fails, so a new patient is committed only with its PatientLog row.
 			IDbCommand cmd = m_dbEngine.CreateCommandTxt
 				(@"
 	ALTER PROCEDURE Add_NewPatientInAccount
@@ -110,6 +110,7 @@ ORDER BY dbo.Patient.Initial, dbo.Patient.FirstName, dbo.Patient.LastName");
 		@Patient_id int output
 	)
 AS
+	SET XACT_ABORT ON
 	BEGIN TRANSACTION
 	INSERT INTO Patient
 	(

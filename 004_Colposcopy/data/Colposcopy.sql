@@ -715,6 +715,7 @@ CREATE PROCEDURE Add_NewPatientInAccount
 		@Patient_id int output
 	)
 AS
+	SET XACT_ABORT ON
 	BEGIN TRANSACTION
 	INSERT INTO Patient
 	(

@@ -64,7 +64,8 @@ namespace Colposcopy
 		/// <summary>
 		/// dsUnHideList holds the table "Physician" of Get_PhysicianUnHideList and dsAssist the
 		/// table "PhysicianAssistant" of Get_PhysicianAssistantUnHideList (Physician_id,
-		/// Physician, Login, Password); dsPhysician the table "Physician" of Get_Physician.
+		/// Physician, Login); dsPhysician the table "Physician" of Get_Physician, whose rows carry
+		/// the passwords.
 		/// </summary>
 		public FormLogin(DataSet dsUnHideList, DataSet dsPhysician, DataSet dsAssist, bool comboLogin)
 		{
@@ -249,7 +250,7 @@ namespace Colposcopy
 			if (bComboLogin && cbPhysician.SelectedItem != null
 				&& ((DataRowView)cbPhysician.SelectedItem).Row["Physician"].ToString() == cbPhysician.Text)
 			{
-				row = ((DataRowView)cbPhysician.SelectedItem).Row;
+				row = physicianAll.Select("Physician_id = " + Convert.ToInt32(cbPhysician.SelectedValue))[0];
 			}
 			else
 			{

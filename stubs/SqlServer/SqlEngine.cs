@@ -16,6 +16,9 @@ namespace SqlServerStandIn
 		{
 			public string DateFormat = "mdy";
 			public object Identity;
+			public bool XactAbort;
+			/// <summary>The database whose SQLite savepoint holds the open transaction, if any.</summary>
+			public SqliteConnection Tran;
 		}
 
 		public SqlEngine(string dataDir, string user, string password)
@@ -93,11 +96,13 @@ namespace SqlServerStandIn
 						RunNodes(ctx, Lexer.Parse(Lexer.Tokenize(batch)));
 				}
 				catch (ReturnSignal) { }
-				catch (SqlErrorException e) { sink.Error(e.Number, e.Severity, e.Message); }
+				catch (SqlErrorException e) { Failed(session); sink.Error(e.Number, e.Severity, e.Message); }
 				catch (Exception e) when (e is not SqlErrorException)
 				{
+					Failed(session);
 					sink.Error(50000, 16, "The SQL Server stand-in failed on this batch: " + e.Message);
 				}
+				finally { EndTransaction(State(session), true); }
 			}
 		}
 
@@ -116,13 +121,39 @@ namespace SqlServerStandIn
 						if (parameters[i].IsOutput) parameters[i].Value = FromDb(args[i].Value, parameters[i].Kind, ctx);
 					return rc;
 				}
-				catch (SqlErrorException e) { sink.Error(e.Number, e.Severity, e.Message); return -6; }
+				catch (SqlErrorException e) { Failed(session); sink.Error(e.Number, e.Severity, e.Message); return -6; }
 				catch (Exception e) when (e is not SqlErrorException)
 				{
+					Failed(session);
 					sink.Error(50000, 16, "The SQL Server stand-in failed on " + procName + ": " + e.Message);
 					return -6;
 				}
+				finally { EndTransaction(State(session), true); }
 			}
+		}
+
+		/// <summary>BEGIN TRAN opens a savepoint on the current database; COMMIT releases it, ROLLBACK undoes it.
+		/// A transaction lasts at most one batch or RPC: what is still open at its end is committed.</summary>
+		void Transaction(Ctx ctx, string word)
+		{
+			var st = State(ctx.Session);
+			if (word != "BEGIN") EndTransaction(st, word == "COMMIT");
+			else if (st.Tran == null) { st.Tran = Db(ctx.Session.Database); Run(st.Tran, "SAVEPOINT ss_tran"); }
+		}
+
+		/// <summary>An error ends the batch; with XACT_ABORT ON it also rolls the open transaction back.</summary>
+		void Failed(Session session)
+		{
+			var st = State(session);
+			if (st.XactAbort) EndTransaction(st, false);
+		}
+
+		static void EndTransaction(SessionState st, bool commit)
+		{
+			if (st.Tran == null) return;
+			if (!commit) Run(st.Tran, "ROLLBACK TO ss_tran");
+			Run(st.Tran, "RELEASE ss_tran");
+			st.Tran = null;
 		}
 
 		/// <summary>sp_executesql: @stmt, @params (declarations), then the values.</summary>

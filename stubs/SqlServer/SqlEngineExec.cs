@@ -93,7 +93,7 @@ namespace SqlServerStandIn
 					break;
 				}
 				case "CREATE": case "ALTER": case "DROP": Ddl(ctx, t); break;
-				case "BEGIN": case "COMMIT": case "ROLLBACK": break;
+				case "BEGIN": case "COMMIT": case "ROLLBACK": Transaction(ctx, w); break;
 				case "BREAK": throw new BreakSignal();
 				case "CONTINUE": throw new ContinueSignal();
 				case "OPEN": case "FETCH": case "CLOSE": case "DEALLOCATE": throw Refused(w + " (cursors)");
@@ -383,9 +383,14 @@ namespace SqlServerStandIn
 				return res;
 			}
 			// FROM clause: if it names the target again (with an alias), make that the alias of the target.
+			// As in SQL Server, UPDATE a ... FROM t a updates t, while UPDATE t ... FROM t a joins a second t.
 			int f = from + 1;
 			int fi = f;
 			string first = NameAt(t, ref fi);
+			int ai = fi < t.Count && t[fi].Is("AS") ? fi + 1 : fi;
+			string firstAlias = ai < t.Count && t[ai].IsName && !IsJoinWord(t[ai]) && !t[ai].Is("WHERE") ? t[ai].V : null;
+			if (string.Equals(firstAlias, target, StringComparison.OrdinalIgnoreCase)) res[1] = new Tok(TK.QIdent, target = first);
+			else if (firstAlias != null) first = null;
 			var rest = new List<Tok>();
 			string alias = null;
 			if (string.Equals(first, target, StringComparison.OrdinalIgnoreCase))
@@ -484,8 +489,9 @@ namespace SqlServerStandIn
 			{
 				case "NOCOUNT": ctx.NoCount = val.Equals("ON", StringComparison.OrdinalIgnoreCase); break;
 				case "DATEFORMAT": State(ctx.Session).DateFormat = m_dateFormat = val.ToLowerInvariant(); break;
+				case "XACT_ABORT": State(ctx.Session).XactAbort = val.Equals("ON", StringComparison.OrdinalIgnoreCase); break;
 				case "ANSI_NULLS": case "QUOTED_IDENTIFIER": case "ANSI_PADDING": case "ANSI_WARNINGS": case "ARITHABORT":
-				case "XACT_ABORT": case "IDENTITY_INSERT": case "LANGUAGE": case "TRANSACTION": case "CONCAT_NULL_YIELDS_NULL":
+				case "IDENTITY_INSERT": case "LANGUAGE": case "TRANSACTION": case "CONCAT_NULL_YIELDS_NULL":
 				case "NUMERIC_ROUNDABORT": case "LOCK_TIMEOUT": case "DEADLOCK_PRIORITY": case "ROWCOUNT": case "TEXTSIZE":
 				case "IMPLICIT_TRANSACTIONS": case "CURSOR_CLOSE_ON_COMMIT": case "ANSI_NULL_DFLT_ON": case "ANSI_DEFAULTS": case "DATEFIRST":
 				case "STATISTICS": case "FMTONLY": case "NO_BROWSETABLE": case "SHOWPLAN_ALL":

@@ -95,6 +95,9 @@ namespace Colposcopy.Tests
 			Assert.Contains(unhidden.Rows.Cast<DataRow>(), x => Convert.ToInt32(x["Physician_id"]) == id && (string)x["Login"] == "l" + u);
 			Assert.DoesNotContain(unhidden.Rows.Cast<DataRow>(), x => (string)x["Login"] == "admin");
 			Assert.Equal("PhysicianAssistant", db.Get_PhysicianAssistantUnHideList().Tables[0].TableName);
+			// the login lists carry no passwords
+			Assert.False(unhidden.Columns.Contains("Password"));
+			Assert.False(db.Get_PhysicianAssistantUnHideList().Tables[0].Columns.Contains("Password"));
 			Assert.True((bool)db.Get_Physician().Tables[0].Rows.Cast<DataRow>().Single(x => (string)x["Login"] == "admin")["bAdmin"]);
 
 			DataSet ds = db.Get_Physician();
@@ -217,6 +220,9 @@ namespace Colposcopy.Tests
 			// the same first and last name again: the procedure's error comes back as the message
 			string msg = db.Add_NewPatientInAccount(doc, "One" + u, "Test", "Mrs.", "Female", DateTime.Today, "Z" + u, "");
 			Assert.NotEqual("OK", msg);
+			// the account link refused (no physician): the patient is not kept without it
+			Assert.ThrowsAny<Exception>(() => db.ExecuteNonQuery("DECLARE @id int EXEC Add_NewPatientInAccount NULL, 'Lone" + u + "', 'Test', 'Mrs.', 'Female', '1980-01-01', 'L" + u + "', '', @id OUTPUT"));
+			Assert.Equal(0, Convert.ToInt32(db.ExecuteScalar("SELECT COUNT(*) FROM Patient WHERE HN = 'L" + u + "'")));
 		}
 
 		[Fact]

@@ -128,6 +128,15 @@ namespace Colposcopy.Tests
 			Assert.Equal(pic, (byte[])db.Get_ImageAll(p[0]).Tables[0].Rows[0]["Picture"]);
 			Assert.Equal(1, db.Get_ImageAll(p[0], 0, 10).Tables[0].Rows.Count);
 			Assert.Equal(0, db.Get_ImageAll(p[0], 1, 10).Tables[0].Rows.Count);
+			// a save whose second row is refused (no visit) reports 0, not the first row's id
+			img = db.Get_Image(v);
+			foreach (object visit in new object[] { v, DBNull.Value })
+			{
+				DataRow n = img.Tables[0].NewRow();
+				n["PatientLogDetail_id"] = visit; n["SetDefault"] = false; n["Caption"] = "x"; n["Comment"] = ""; n["Picture"] = pic;
+				img.Tables[0].Rows.Add(n);
+			}
+			Assert.Equal(0, db.Update_Image(img));
 
 			DataSet ca = db.Get_ColpoAssessment(v);
 			DataRow a = ca.Tables["ColpoAssessment"].NewRow();
@@ -247,6 +256,10 @@ namespace Colposcopy.Tests
 			st.Tables[0].Rows.Add(sr);
 			Assert.Equal(1, db.Update_status(st));
 			Assert.True((int)sr["Status_id"] > 3);
+			// a status that a reminder uses cannot go, and the refusal reaches the caller
+			db.ExecuteNonQuery("INSERT INTO ReminderLog (PatientLog_id, NoteDateTime, DueDateTime, Note, Status_id) VALUES (" + NewPatient(db, "L" + u)[1] + ", '2024-01-01', '2024-02-01', 'n', " + sr["Status_id"] + ")");
+			sr.Delete();
+			Assert.ThrowsAny<Exception>(() => db.Update_status(st));
 
 			// titles are keyed by their text: the same title twice is refused (0)
 			DataSet ini = db.Get_Initial();
@@ -340,6 +353,21 @@ namespace Colposcopy.Tests
 		}
 
 		[Fact]
+		public void D11_entire_lesion_flags_go_to_the_assessments_of_their_own_visit()
+		{
+			CDbAgent db = Fresh();
+			int[] p = NewPatient(db, "E" + U());
+			int seen = AddVisit(db, p[0], p[1], new DateTime(2021, 1, 1), "Seen");
+			int unseen = AddVisit(db, p[0], p[1], new DateTime(2021, 2, 1), "Unseen");
+			db.ExecuteNonQuery("UPDATE PatientLogDetail SET bEntireLesionSeen = 1, bEntireSquamo = 0 WHERE PatientLogDetail_id = " + seen);
+			db.ExecuteNonQuery("UPDATE PatientLogDetail SET bEntireLesionSeen = 0, bEntireSquamo = 1 WHERE PatientLogDetail_id = " + unseen);
+			db.ExecuteNonQuery("INSERT INTO ColpoAssessment (PatientLogDetail_id) VALUES (" + seen + "), (" + unseen + ")");
+			Assert.StartsWith("Update bEntireLesionSeen", db.Update_NewRemove2FieldFromPatientLogDetail());
+			DataTable t = db.GetDataTable("SELECT bEntireLesionSeen, bEntireSquamo FROM ColpoAssessment ORDER BY PatientLogDetail_id");
+			Assert.Equal(new[] { true, false, false, true }, new[] { t.Rows[0][0], t.Rows[0][1], t.Rows[1][0], t.Rows[1][1] }.Select(Convert.ToBoolean));
+		}
+
+		[Fact]
 		public void D11_old_thai_title_spellings_are_renamed()
 		{
 			CDbAgent db = Part002DbAgentTests.UpgradeDb(f);
@@ -381,6 +409,7 @@ namespace Colposcopy.Tests
 			Assert.Equal(pic, sample.Copy);
 			db.DeleteOldImageColumns();
 			Assert.False(db.HasOldImageColumns());
+			Assert.Empty(db.GetSamplingImages(5));
 			Assert.Equal(pic, (byte[])db.Get_Image(v).Tables[0].Rows[0]["Picture"]);
 		}
 	}
