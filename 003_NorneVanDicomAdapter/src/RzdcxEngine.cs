@@ -493,7 +493,7 @@ namespace NorneVan.Dicom.Adapter
 
                 // Type 2 fields that can be empty in many implementations can help receiving PACS accept the object.
                 elm.Init(0x00200020); elm.Value = string.Empty; obj.insertElement(elm);
-                elm.Init(0x00200011); elm.Value = instanceNumber; obj.insertElement(elm);
+                elm.Init(0x00200011); elm.Value = 1; obj.insertElement(elm);
                 elm.Init(0x00080021); elm.Value = NorneVan.Dicom.Adapter.RzdcxEngine.ToDicomDateAD(refDate); obj.insertElement(elm);
                 elm.Init(0x00080031); elm.Value = refDate.ToString("HHmmss", CultureInfo.InvariantCulture); obj.insertElement(elm);
 

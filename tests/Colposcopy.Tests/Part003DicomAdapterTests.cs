@@ -126,7 +126,7 @@ namespace Colposcopy.Tests
 			Assert.Contains("(0008,0031) TM [094500]", dump);
 			Assert.Contains("(0020,000d) UI [2.25.1]", dump);
 			Assert.DoesNotContain("(0020,000e)", dump);                     // no series UID given
-			Assert.Contains("(0020,0011) IS [3]", dump);
+			Assert.Contains("(0020,0011) IS [1]", dump);
 			Assert.Contains("(0008,0064) CS [WSD]", dump);
 
 			string back = Path.Combine(_dir, "back.pdf");
@@ -308,7 +308,7 @@ namespace Colposcopy.Tests
 			Assert.Contains("(0008,0005) SpecificCharacterSet : ISO_IR 166", summary);
 			Assert.Contains("(0010,0010) PatientName : " + ThaiName, summary);
 			Assert.Contains("(0008,0016) SOPClassUID : 1.2.840.10008.5.1.4.1.1.104.1", summary);
-			Assert.Contains("(0020,0011) SeriesNumber : 4", summary);
+			Assert.Contains("(0020,0011) SeriesNumber : 1", summary);
 			Assert.Contains("(0020,000E) SeriesInstanceUID : " + Environment.NewLine, summary);
 
 			summary = await _engine.ReadDicomTagsSummaryAsync(_engine.CreateDcmFromMp4(Mp4(), null, 1, null));
