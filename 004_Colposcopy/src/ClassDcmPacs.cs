@@ -93,9 +93,9 @@ namespace Colposcopy
             dcxelm.Value = stationName;
             dcxobj1.insertElement(dcxelm);
             dcxelm.Init(0x20000D);
-            // Study and Series Instance UIDs are generated here, not taken from the parameters.
-            // The PDF therefore lands in its own study and series, not in the study of the images.
-            dcxelm.Value = dcxuid.CreateUID(UID_TYPE.UID_STUDY);
+            // The study and series UIDs passed in are used; a new one is generated only where none
+            // is given, so the PDF lands in the study of the exam's images.
+            dcxelm.Value = string.IsNullOrEmpty(studyInstanceUID) ? dcxuid.CreateUID(UID_TYPE.UID_STUDY) : studyInstanceUID;
             dcxobj1.insertElement(dcxelm);
             dcxelm.Init(0x080020);
             dcxelm.Value = studyDate;
@@ -115,7 +115,7 @@ namespace Colposcopy
             dcxelm.Value = accessNum;
             dcxobj1.insertElement(dcxelm);
             dcxelm.Init(0x20000E);
-            dcxelm.Value = dcxuid.CreateUID(UID_TYPE.UID_SERIES);
+            dcxelm.Value = string.IsNullOrEmpty(seriesInstanceUID) ? dcxuid.CreateUID(UID_TYPE.UID_SERIES) : seriesInstanceUID;
             dcxobj1.insertElement(dcxelm);
             dcxelm.Init(0x080060);
             dcxelm.Value = modality;
@@ -279,8 +279,8 @@ namespace Colposcopy
 
         /// <summary>
         /// Blocks until the send has ended and tells whether the PACS took the file, so the caller
-        /// logs and flags only a finished send. Only COMException is caught, so a bad port string
-        /// (ushort.Parse) reaches the caller.
+        /// logs and flags only a finished send. A failed send (COMException) and a port that is
+        /// empty, not a number or too large (ushort.Parse) are shown and logged, and give false.
         /// </summary>
         public static bool SendToPacs(string dicomFileName, string localAe, string targetAe, string pacsHost, string pacsPort, string logFilePath, string hn)
         {
@@ -298,7 +298,7 @@ namespace Colposcopy
                         System.Windows.Forms.MessageBox.Show("Failed files: " + fFiles, "C-STORE");
                     return fFiles == "";
                 }
-                catch (System.Runtime.InteropServices.COMException ex)
+                catch (Exception ex) when (ex is System.Runtime.InteropServices.COMException || ex is FormatException || ex is OverflowException)
                 {
                     System.Windows.Forms.MessageBox.Show("Send file to PACS fail: " + ex.Message, "C-STORE");
                     // Write log file

@@ -196,13 +196,10 @@ namespace Colposcopy
                 {
 
 
-                    // Values are written as strings, and a null cell Value throws here. Dates
-                    // therefore reach Excel as text, and the "dd/MM/yyyy" format only applies
-                    // where Excel converts them.
-                    worksheet.Cells[i + 2, j + 1] = dataGridView.Rows[i].Cells[j].Value.ToString();
                     // The number format is chosen by header text: any header containing "Date"
                     // gets a date format and all others are forced to text "@" so leading zeros
-                    // survive. It is set on the whole column each time a cell is written.
+                    // survive. It is set on the whole column before each cell is written, so the
+                    // first row is already text when its value goes in.
                     if (dataGridView.Columns[j].HeaderText.Contains("Date"))
                     {
                         worksheet.Columns[j + 1, Type.Missing].NumberFormat = "dd/MM/yyyy";
@@ -211,6 +208,10 @@ namespace Colposcopy
                     {
                         worksheet.Columns[j + 1, Type.Missing].NumberFormat = "@";//Text
                     }
+                    // Values are written as strings, an empty cell (null) as the empty string.
+                    // Dates therefore reach Excel as text, and the "dd/MM/yyyy" format only
+                    // applies where Excel converts them.
+                    worksheet.Cells[i + 2, j + 1] = Convert.ToString(dataGridView.Rows[i].Cells[j].Value);
                     worksheet.Columns[j + 1, Type.Missing].Columns.AutoFit();
 
                 }

@@ -12,8 +12,8 @@ namespace Colposcopy
         /// </summary>
         private const long MaxFileSize = 5 * 1024 * 1024; // 5MB
         /// <summary>
-        /// Any file matching the log's name prefix whose creation time is more than this many days
-        /// old is deleted, whether it is the live log or a rotated copy.
+        /// Any file matching the log's name prefix that was last written more than this many days
+        /// ago is deleted, whether it is the live log or a rotated copy.
         /// </summary>
         private const int CleanupDays = 30;
 
@@ -133,9 +133,9 @@ namespace Colposcopy
                 {
                     FileInfo fi = new FileInfo(file);
 
-                    // Compares creation time, not last write. A moved file keeps its creation
-                    // time, so a rotated copy ages from when the log was first created.
-                    if (fi.CreationTime < DateTime.Now.AddDays(-CleanupDays))
+                    // Compares the last write, so a live log still written to stays, and a rotated
+                    // copy ages from its last entry, not from when the log was first created.
+                    if (fi.LastWriteTime < DateTime.Now.AddDays(-CleanupDays))
                     {
                         fi.Delete();
                     }

@@ -221,9 +221,9 @@ namespace Colposcopy
 						MessageBox.Show(serviceName + " service had stop, Nornevan will try to start it");
 						sqlService.Start();
 						tStatus.Text += serviceName + " status: " + sqlService.Status.ToString();
-						// Without a timeout, this blocks the UI thread until the service reports
-						// Running.
-						sqlService.WaitForStatus(ServiceControllerStatus.Running);
+						// Waits at most 30 s for Running; a service that does not get there throws
+						// a timeout, which the catch below reports before opening FormEditSql.
+						sqlService.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
 						tStatus.Text += " -> " + sqlService.Status.ToString() + "\r\n";
 					}
 				}
@@ -243,6 +243,7 @@ namespace Colposcopy
 					serviceName = editSql.SqlServiceName;
 					bAutoSqlService = editSql.AutoSqlServiceRun;
 				}
+				editSql.Dispose();
 			}
 			m_server = reader.read("/colposcopy/config/server");
 			m_login = reader.read("/colposcopy/config/login");
@@ -266,6 +267,7 @@ namespace Colposcopy
 				formEdit.AutoSqlServiceRun = bAutoSqlService;
 				if (formEdit.ShowDialog()==DialogResult.Cancel)
 				{
+					formEdit.Dispose();
 					exitClick = true;
 					return false;
 				}
@@ -284,7 +286,7 @@ namespace Colposcopy
 				formEdit.Close();
 				formEdit.Dispose();
 				tStatus.Text = "\r\nRecheck...\r\n";
-				tStatus.Text = "1.Check SQL:" + m_server + " service available?\r\n";
+				tStatus.Text += "1.Check SQL:" + m_server + " service available?\r\n";
 			}
 			if (!exitClick)
 			{

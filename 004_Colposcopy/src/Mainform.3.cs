@@ -16,22 +16,23 @@ namespace Colposcopy
         {
             try
             {
-                FormAddPatient newpatient_form = new FormAddPatient(physician_id, tPhyName.Text, m_dbAgent);
-                newpatient_form.StartPosition = FormStartPosition.CenterParent;
-                newpatient_form.DefaultInitial = pInitial;
-                newpatient_form.NewPatientFirstName = pName;
-                newpatient_form.NewPatientLastName = pSurName;
-                newpatient_form.NewPatientHN = pHn;
-                // Throws if pBd does not match mwlDateFormat or mwlCulture is not a known culture
-                // name; the catch below reports it and the dialog is never shown.
-                newpatient_form.NewPatientBirthDate = DateTime.ParseExact(pBd, mwlDateFormat, new System.Globalization.CultureInfo(mwlCulture));
-                if (newpatient_form.ShowDialog() == DialogResult.OK)
+                // A form shown with ShowDialog is only hidden when it closes, not disposed, so the
+                // using releases it, also when the birth date below does not parse.
+                using (FormAddPatient newpatient_form = new FormAddPatient(physician_id, tPhyName.Text, m_dbAgent))
                 {
-                    update_patientList(physician_id);
+                    newpatient_form.StartPosition = FormStartPosition.CenterParent;
+                    newpatient_form.DefaultInitial = pInitial;
+                    newpatient_form.NewPatientFirstName = pName;
+                    newpatient_form.NewPatientLastName = pSurName;
+                    newpatient_form.NewPatientHN = pHn;
+                    // Throws if pBd does not match mwlDateFormat or mwlCulture is not a known culture
+                    // name; the catch below reports it and the dialog is never shown.
+                    newpatient_form.NewPatientBirthDate = DateTime.ParseExact(pBd, mwlDateFormat, new System.Globalization.CultureInfo(mwlCulture));
+                    if (newpatient_form.ShowDialog() == DialogResult.OK)
+                    {
+                        update_patientList(physician_id);
+                    }
                 }
-                // A form shown with ShowDialog is only hidden when it closes, not disposed, so it
-                // is released here.
-                newpatient_form.Dispose();
             }
             catch (Exception ex)
             {

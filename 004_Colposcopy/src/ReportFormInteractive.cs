@@ -899,9 +899,9 @@ namespace Colposcopy
                 dr["Normal"] = cNormal.Checked;
                 dr["AbNormal"] = cAbnormal.Checked;
                 dr["AbnormalFind"] = cAbnormalFind.Checked;
-                // SelectedItem is the chosen string, or null when nothing has been picked yet. The
-                // first blank item stores an empty string.
-                dr["Acetowhite"] = cbAcetiwhite.SelectedItem;
+                // SelectedItem is the chosen string, or null when nothing has been picked yet,
+                // which is stored as an empty string, like the first blank item.
+                dr["Acetowhite"] = cbAcetiwhite.SelectedItem ?? "";
                 dr["Mosaic"] = cMosaic.Checked;
                 dr["Punctation"] = cPunctation.Checked;
                 dr["Atypical"] = cAtypical.Checked;
@@ -912,12 +912,12 @@ namespace Colposcopy
                 dr["SizeAbnormal"] = tSize.Text;
                 dr["OutsideTzone"] = tOutside.Text;
                 dr["Biopsy"] = tBiopsy.Text;
-                dr["Endocervical"] = cbEndocer.SelectedItem;
+                dr["Endocervical"] = cbEndocer.SelectedItem ?? "";
                 dr["Colpoimpress"] = tColpo.Text;
                 dr["PlanRecommend"] = tPlan.Text;
                 dr["EstimateBlood"] = tEstimate.Text;
                 dr["MinimalBlood"] = cMinimal.Checked;
-                dr["Complication"] = cbComplication.SelectedItem;
+                dr["Complication"] = cbComplication.SelectedItem ?? "";
                 dr["ComplicationDetail"] = tComplicaDetail.Text;
                 dtManualEntry.Rows.Add(dr);
                 // The report must contain a table named "ManualEntry" whose columns match the

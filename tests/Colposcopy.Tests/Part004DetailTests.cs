@@ -270,7 +270,10 @@ namespace Colposcopy.Tests
 			using (Mainform main = Start(doc))
 			{
 				Open(main,
-					Step("FormPatientDetail", f => Click(Find<Button>(f, "bImageToPacs"))),
+					// a PACS port left empty is reported and logged, and the send can be tried again
+					Step("FormPatientDetail", f => { ((FormPatientDetail)f).PacsPort = ""; Click(Find<Button>(f, "bImageToPacs")); }),
+					Box(DialogResult.Yes, seen), Box(DialogResult.OK, seen),
+					Step("FormPatientDetail", f => { ((FormPatientDetail)f).PacsPort = peers.PacsPort.ToString(); Click(Find<Button>(f, "bImageToPacs")); }),
 					Box(DialogResult.Yes, seen), Box(DialogResult.OK, seen),
 					Step("FormPatientDetail", f => Click(Find<Button>(f, "bRptPatientDetail"))),
 					Step("ReportForm", f =>
@@ -284,6 +287,9 @@ namespace Colposcopy.Tests
 					Step("ReportFormInteractive", f =>
 					{
 						Find<TextBox>(f, "tIndication").Text = "abnormal pap " + tag;
+						// nothing chosen in the lists yet: saved as blank
+						Click(Find<Button>(f, "bSave"));
+						Assert.Equal("", Shown(f, "ManualEntry").Rows.Cast<DataRow>().Single()["Acetowhite"]);
 						foreach (string c in new[] { "cbAcetiwhite", "cbEndocer", "cbComplication" }) Find<ComboBox>(f, c).SelectedIndex = 1;
 						Click(Find<Button>(f, "bSave"));
 						Assert.Equal("abnormal pap " + tag, Shown(f, "ManualEntry").Rows.Cast<DataRow>().Single()["Indicator"]);
@@ -293,7 +299,9 @@ namespace Colposcopy.Tests
 					Step("ReportFormInteractive", f => f.Close()),
 					Step("FormPatientDetail", f => Click(Find<Button>(f, "bExit"))));
 			}
-			Assert.StartsWith("Send ended.", seen[1]);
+			Assert.StartsWith("Send file to PACS fail", seen[1]);
+			Assert.Contains(File.ReadAllLines(Path.Combine(dir, "pacs.log")), l => l.Contains("[" + tag + "] [Send file to PACS fail"));
+			Assert.StartsWith("Send ended.", seen[3]);
 			string study = Sql("SELECT StudyInstanceUID FROM PatientLogDetail WHERE PatientLogDetail_id = @p0", visit).ToString().Trim();
 			string[] arrived = Directory.GetFiles(peers.StoreDir).Except(before).ToArray();
 			Assert.Equal(2, arrived.Length);
@@ -305,7 +313,7 @@ namespace Colposcopy.Tests
 				Assert.Contains("(0010,0020) LO [" + tag + "]", dump);
 				Assert.Contains("(0010,1010) AS [045Y]", dump);
 			}
-			Assert.Equal("Save PDF report to History log DONE!", seen[3]);
+			Assert.Equal("Save PDF report to History log DONE!", seen[5]);
 			string pdf = Directory.GetFiles(Path.Combine(dir, "history")).Single();
 			Assert.Matches(@"ReportLog" + pat + @"_\d+-\d+-\d+-\d\d-\d\d-\d\d-9\.pdf$", pdf);
 			Assert.Contains(File.ReadAllLines(Path.Combine(dir, "pacs.log")), l => l.Contains("[Send 2 image(s) of visit CP" + visit + " to PACS]"));

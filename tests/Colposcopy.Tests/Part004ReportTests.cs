@@ -165,6 +165,8 @@ namespace Colposcopy.Tests
 			Assert.Contains("=EncapsulatedPDFStorage", dump);
 			Assert.Contains("(0010,0020) LO [" + tag + "H]", dump);
 			Assert.Contains("(0008,0050) SH [CP" + last + "]", dump);
+			// filed in the study of the visit's images
+			Assert.Contains("(0020,000d) UI [" + Sql("SELECT StudyInstanceUID FROM PatientLogDetail WHERE PatientLogDetail_id = @p0", last).ToString().Trim() + "]", dump);
 			Assert.Contains("(0010,0030) DA [19800102]", dump);
 			Assert.Contains("(0008,0080) LO [Organization]", dump);
 			Assert.Equal("CP" + last, Sql("SELECT AccessionNumber FROM PatientLogDetail WHERE PatientLogDetail_id = @p0", last));
