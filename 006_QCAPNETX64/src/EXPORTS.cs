@@ -162,7 +162,7 @@ namespace QCAP.NET.X64
         public delegate ReturnOfCallbackEnum PF_DICOM_QUERY_RESULT_CALLBACK_100(UInt64 pStation, String pszResultData, UInt32 nResultDataSize, UInt64 pUserData);
 
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-        public delegate ReturnOfCallbackEnum PF_DICOM_QUERY_RESULT_CALLBACK_192(UInt64 pStation, String pwszResultData, UInt32 nResultDataSize, UInt64 pUserData);
+        public delegate ReturnOfCallbackEnum PF_DICOM_QUERY_RESULT_CALLBACK_192(UInt64 pStation, [MarshalAs(UnmanagedType.LPWStr)] String pwszResultData, UInt32 nResultDataSize, UInt64 pUserData);
 
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
         public delegate ReturnOfCallbackEnum PF_DICOM_UPLOAD_STATUS_CALLBACK(UInt64 pStation, UInt32 nTotalFiles, UInt32 iCurFileNum, String pszCurFilePathName, UInt32 nCurFileSize, Double dUploadProgress, UInt32 nStatus, UInt64 pUserData);
@@ -171,7 +171,7 @@ namespace QCAP.NET.X64
         public delegate ReturnOfCallbackEnum PF_DICOM_WORKLIST_QUERY_RESULT_CALLBACK_100(UInt64 pConnect, String pszResultData, UInt32 nResultDataSize, UInt64 pUserData);
 
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-        public delegate ReturnOfCallbackEnum PF_DICOM_WORKLIST_QUERY_RESULT_CALLBACK_192(UInt64 pConnect, String pwszResultData, UInt32 nResultDataSize, UInt64 pUserData);
+        public delegate ReturnOfCallbackEnum PF_DICOM_WORKLIST_QUERY_RESULT_CALLBACK_192(UInt64 pConnect, [MarshalAs(UnmanagedType.LPWStr)] String pwszResultData, UInt32 nResultDataSize, UInt64 pUserData);
 
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
         public delegate ReturnOfCallbackEnum PF_FORMAT_CHANGED_CALLBACK(UInt64 pDevice, UInt32 nVideoInput, UInt32 nAudioInput, UInt32 nVideoWidth, UInt32 nVideoHeight, UInt32 bVideoIsInterleaved, Double dVideoFrameRate, UInt32 nAudioChannels, UInt32 nAudioBitsPerSample, UInt32 nAudioSampleFrequency, UInt64 pUserData);
