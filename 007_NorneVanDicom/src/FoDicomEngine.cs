@@ -294,7 +294,7 @@ namespace NorneVan.Dicom
                         dcmFile.Dataset,
                         sopClassUid,
                         sopInstanceUid,
-                        default(System.Threading.CancellationToken)), cts.Token).GetAwaiter().GetResult();
+                        cts.Token), cts.Token).GetAwaiter().GetResult();
                 }
 
                 // For video, true means only that the send completed. The message asks the caller

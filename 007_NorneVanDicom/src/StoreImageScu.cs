@@ -98,6 +98,7 @@ namespace NorneVan.Dicom
             }
 
             bmp.UnlockBits(bmpData);
+            bmp.Dispose();
             pixelData.AddFrame(new MemoryByteBuffer(rgbData));
 
             DicomFile file = new DicomFile(dataset);

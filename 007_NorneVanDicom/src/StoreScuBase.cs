@@ -93,11 +93,11 @@ namespace NorneVan.Dicom
                 // errors.
                 await sendTask.ConfigureAwait(false);
 
-                // A status that arrived and is not Success throws. With no response, lastStatus
-                // stays null and nothing is thrown here.
-                if (lastStatus != null && lastStatus != DicomStatus.Success)
+                // A status that is not Success throws, and so does an association that ended with
+                // no C-STORE response (lastStatus still null): the store was never confirmed.
+                if (lastStatus == null || lastStatus != DicomStatus.Success)
                 {
-                    throw new InvalidOperationException($"PACS ตอบกลับสถานะไม่สำเร็จ: {lastStatus}");
+                    throw new InvalidOperationException($"PACS ตอบกลับสถานะไม่สำเร็จ: {(object)lastStatus ?? "no C-STORE response"}");
                 }
             }
         }
@@ -180,9 +180,10 @@ namespace NorneVan.Dicom
                 return string.Empty;
             }
 
-            // All digits are joined, so "35 years" gives "035Y". No digits, a number too long for
-            // int, or a value over 999 gives an empty string.
-            string digits = new string(ageVisit.Where(char.IsDigit).ToArray());
+            // The first run of digits is the years, so "35 years" and "35 years 6 months" give
+            // "035Y". No digits, a number too long for int, or a value over 999 gives an empty
+            // string.
+            string digits = new string(ageVisit.SkipWhile(c => !char.IsDigit(c)).TakeWhile(char.IsDigit).ToArray());
             int years;
             if (int.TryParse(digits, out years) && years >= 0 && years <= 999)
             {

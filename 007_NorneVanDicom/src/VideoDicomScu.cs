@@ -184,10 +184,10 @@ namespace NorneVan.Dicom
 
                 if (res.Status == DicomStatus.Success)
                 {
-                    // A Success status is still reported as failure when the payload is strictly
-                    // between 2048 and 10240 bytes. For example, 5000 bytes fails, while 2048 or
-                    // 20000 bytes pass. Only MPEG-4 sends are checked.
-                    if (isMpeg4Video && sourcePayloadBytes > 2048 && sourcePayloadBytes < 10240)
+                    // A Success status is still reported as failure when the payload is under
+                    // 10240 bytes. For example, 2000 or 5000 bytes fail, while 20000 bytes pass.
+                    // Only MPEG-4 sends are checked.
+                    if (isMpeg4Video && sourcePayloadBytes < 10240)
                     {
                         // Suspiciously small payload for a video file
                         result.IsSuccess = false;

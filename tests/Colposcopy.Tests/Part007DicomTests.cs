@@ -37,7 +37,7 @@ namespace Colposcopy.Tests
 
 		static DicomPatientContext Context(string charSet) => new DicomPatientContext
 		{
-			AccessionNumber = "ACC-1234567890123456", PatientName = ThaiName, PatientId = "HN000123", PatientAge = "35 years",
+			AccessionNumber = "ACC-1234567890123456", PatientName = ThaiName, PatientId = "HN000123", PatientAge = "35 years 6 months",
 			PatientBirthDate = new DateTime(1985, 3, 15), Modality = "OT", ReferringPhysicianName = "Dr^Ref", InstitutionName = "คลินิก",
 			StudyInstanceUid = "2.25.1", SeriesInstanceUid = "2.25.2", StudyDate = new DateTime(2026, 1, 1, 9, 30, 0),
 			SeriesDateTime = new DateTime(2026, 1, 1, 9, 45, 0), SpecificCharacterSet = charSet,
