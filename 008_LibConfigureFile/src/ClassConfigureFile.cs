@@ -213,8 +213,9 @@ namespace LibConfigureFile
             {
                 /////////创建XML声明部份//////////
                 XmlDeclaration xmldecl;
-                // Uses the shared document, so calling this after a load or a second time adds to
-                // existing content and AppendChild of a second root throws.
+                // Starts from an empty document, so what an earlier read, update or create loaded
+                // is not added to.
+                xml = new XmlDocument();
                 xmldecl = xml.CreateXmlDeclaration("1.0", "UTF-8", null);
                 XmlElement root = xml.DocumentElement;
                 xml.InsertBefore(xmldecl, root);
@@ -228,7 +229,7 @@ namespace LibConfigureFile
                 rootEliment.AppendChild(rootChildEliment);
 
                 File.WriteAllText( filePath, xml.OuterXml);
-                // accSucceeded is not set here, so it keeps whatever an earlier call left.
+                accSucceeded = true;
                 return true;
             }
             catch (Exception ex)
